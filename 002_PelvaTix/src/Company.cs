@@ -1,0 +1,11 @@
+namespace PelvaTix
+{
+    public class Company
+    {
+        public string Text;
+
+        public Company()
+        {
+        }
+    }
+}
