@@ -89,11 +89,11 @@ namespace JalreDex
                 this.SetValue(BlueInputProperty, value);
             }
         }
-        public double WhitePointCenter
+        public System.Windows.Point WhitePointCenter
         {
             get
             {
-                return ((double)(this.GetValue(WhitePointCenterProperty)));
+                return ((System.Windows.Point)(this.GetValue(WhitePointCenterProperty)));
             }
             set
             {

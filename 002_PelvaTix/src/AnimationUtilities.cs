@@ -247,6 +247,12 @@ namespace PelvaTix
             return tweenedPoints;
         }
 
+        // Tween individual point; defaults to linear easing, as TweenPoints does.
+        public static Point TweenPoint(Point p1, Point p2, double curStep, double totalSteps)
+        {
+            return TweenPoint(p1, p2, curStep, totalSteps, PennerDoubleAnimation.Equations.Linear);
+        }
+
         // Tween individual point
         public static Point TweenPoint(Point p1, Point p2, double curStep, double totalSteps, PennerDoubleAnimation.Equations Equation)
         {

@@ -122,9 +122,8 @@ namespace PelvaTix
         {
             // The tick count in the name gives each export its own file.
             StreamWriter sw = new StreamWriter("AppLog" + DateTime.Now.Ticks.ToString() + ".csv");
-            // The header lists an Id column but every row has only four values, each quoted and
-            // followed by a comma.
-            sw.WriteLine("Id, TimeStamp, Segment, LogInterval, TotalActiveTime");
+            // The header names the four values of every row, each quoted and followed by a comma.
+            sw.WriteLine("TimeStamp, Segment, LogInterval, TotalActiveTime");
 
             SqlCeConnection conn = new SqlCeConnection(connectionString);
 

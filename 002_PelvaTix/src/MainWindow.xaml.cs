@@ -416,6 +416,7 @@ namespace PelvaTix
             txtMaxY1.Text = xdoc.Element("config").Element("MaxY1").Value.ToString();
             txtMinY1.Text = xdoc.Element("config").Element("MinY1").Value.ToString();
             txtSensorAngle1.Text = xdoc.Element("config").Element("SensorAngle1").Value.ToString();
+            chkReverseImage1.IsChecked = bool.Parse(xdoc.Element("config").Element("ReverseImage1").Value);
 
             txtZones2.Text = xdoc.Element("config").Element("Zones2").Value.ToString();
             txtMaxDepth2.Text = xdoc.Element("config").Element("MaxDepth2").Value.ToString();
@@ -426,6 +427,7 @@ namespace PelvaTix
             txtMaxY2.Text = xdoc.Element("config").Element("MaxY2").Value.ToString();
             txtMinY2.Text = xdoc.Element("config").Element("MinY2").Value.ToString();
             txtSensorAngle2.Text = xdoc.Element("config").Element("SensorAngle2").Value.ToString();
+            chkReverseImage2.IsChecked = bool.Parse(xdoc.Element("config").Element("ReverseImage2").Value);
 
             txtZones3.Text = xdoc.Element("config").Element("Zones3").Value.ToString();
             txtMaxDepth3.Text = xdoc.Element("config").Element("MaxDepth3").Value.ToString();
@@ -436,6 +438,7 @@ namespace PelvaTix
             txtMaxY3.Text = xdoc.Element("config").Element("MaxY3").Value.ToString();
             txtMinY3.Text = xdoc.Element("config").Element("MinY3").Value.ToString();
             txtSensorAngle3.Text = xdoc.Element("config").Element("SensorAngle3").Value.ToString();
+            chkReverseImage3.IsChecked = bool.Parse(xdoc.Element("config").Element("ReverseImage3").Value);
         }
 
         /// <summary>
@@ -483,6 +486,7 @@ namespace PelvaTix
             xdoc.Element("config").Element("MaxY1").Value = txtMaxY1.Text;
             xdoc.Element("config").Element("MinY1").Value = txtMinY1.Text;
             xdoc.Element("config").Element("SensorAngle1").Value = txtSensorAngle1.Text;
+            xdoc.Element("config").Element("ReverseImage1").Value = chkReverseImage1.IsChecked.ToString();
 
             xdoc.Element("config").Element("Zones2").Value = txtZones2.Text;
             xdoc.Element("config").Element("MaxDepth2").Value = txtMaxDepth2.Text;
@@ -493,6 +497,7 @@ namespace PelvaTix
             xdoc.Element("config").Element("MaxY2").Value = txtMaxY2.Text;
             xdoc.Element("config").Element("MinY2").Value = txtMinY2.Text;
             xdoc.Element("config").Element("SensorAngle2").Value = txtSensorAngle2.Text;
+            xdoc.Element("config").Element("ReverseImage2").Value = chkReverseImage2.IsChecked.ToString();
 
             xdoc.Element("config").Element("Zones3").Value = txtZones3.Text;
             xdoc.Element("config").Element("MaxDepth3").Value = txtMaxDepth3.Text;
@@ -503,6 +508,7 @@ namespace PelvaTix
             xdoc.Element("config").Element("MaxY3").Value = txtMaxY3.Text;
             xdoc.Element("config").Element("MinY3").Value = txtMinY3.Text;
             xdoc.Element("config").Element("SensorAngle3").Value = txtSensorAngle3.Text;
+            xdoc.Element("config").Element("ReverseImage3").Value = chkReverseImage3.IsChecked.ToString();
 
             xdoc.Save("Resources/Kinect.xml");
         }

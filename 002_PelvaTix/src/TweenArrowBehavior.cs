@@ -62,8 +62,8 @@ namespace PelvaTix
 
             List<Point> topPoints = PathUtilities.GetPointsFromResource(this.topGuideResource1);
             List<Point> bottomPoints = PathUtilities.GetPointsFromResource(this.bottomGuideResource1);
-            List<Point> topPoints2 = PathUtilities.GetPointsFromResource(this.topGuideResource1);
-            List<Point> bottomPoints2 = PathUtilities.GetPointsFromResource(this.bottomGuideResource1);
+            List<Point> topPoints2 = PathUtilities.GetPointsFromResource(this.topGuideResource2);
+            List<Point> bottomPoints2 = PathUtilities.GetPointsFromResource(this.bottomGuideResource2);
 
             // Guides are flipped to run left to right so index 0 is always the starting end.
             if (topPoints[0].X > topPoints[topPoints.Count - 1].X)
@@ -97,23 +97,36 @@ namespace PelvaTix
             temp = new List<Point>();
             foreach (Point p in bottomPoints2)
                 temp.Add(new Point(p.X, p.Y + offset));
-            bottomPoints = temp;
+            bottomPoints2 = temp;
 
             this.topGuidePathPoints.Add(topPoints);
             this.bottomGuidePathPoints.Add(bottomPoints);
 
-            this.topGuidePathPoints.Add(topPoints);
-            this.bottomGuidePathPoints.Add(bottomPoints);
+            this.topGuidePathPoints.Add(topPoints2);
+            this.bottomGuidePathPoints.Add(bottomPoints2);
 
             // Line i is interpolated i/lineCount of the way between the two guides for each guide
-            // pair; with lineCount 5 that gives fractions 0, 0.2, 0.4, 0.6 and 0.8.
+            // pair; with lineCount 5 that gives fractions 0, 0.2, 0.4, 0.6 and 0.8. Its points
+            // are guideSteps + 1 evenly spaced places along its first guide curve, each tweened
+            // toward the same place on its second by how far along it is, so the line starts on
+            // the first pair's shape and ends on the second's. Every line has the same count.
+            double guideSteps = 200;
             for (int i = 0; i < lineCount; i++)
             {
                 RibbonLine ribbonLine = new RibbonLine();
+                List<PathGeometry> guideCurves = new List<PathGeometry>();
                 for (int j = 0; j < this.topGuidePathPoints.Count; j++)
                 {
                     List<Point> pathPoints = AnimationUtilities.TweenPoints(this.topGuidePathPoints[j], this.bottomGuidePathPoints[j], i, lineCount);
                     ribbonLine.guidePathPoints.Add(pathPoints);
+                    guideCurves.Add(new PathGeometry(new PathFigure[] { new PathFigure(pathPoints[0], new PathSegment[] { new PolyBezierSegment(pathPoints.Skip(1), true) }, false) }));
+                }
+                for (int s = 0; s <= guideSteps; s++)
+                {
+                    Point p1, p2, tangent;
+                    guideCurves[currentGuide].GetPointAtFractionLength(s / guideSteps, out p1, out tangent);
+                    guideCurves[nextGuide].GetPointAtFractionLength(s / guideSteps, out p2, out tangent);
+                    ribbonLine.points.Add(AnimationUtilities.TweenPoint(p1, p2, s, guideSteps));
                 }
                 ribbonLines.Add(ribbonLine);
             }            
@@ -255,7 +268,9 @@ namespace PelvaTix
             pathGeometry2.Figures.Add(_pathFigure);
 
             path.Data = pathGeometry2;
-            curStep++;
+            // Holds at the last point; all lines have the same number of points.
+            if (curStep < ribbonLines[2].points.Count)
+                curStep++;
         }
 
         public override void Stop()

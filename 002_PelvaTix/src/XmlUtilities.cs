@@ -530,7 +530,7 @@ namespace PelvaTix
                 // UTF8 is set here so the token response and the JSON page are both decoded as
                 // UTF-8.
                 client.Encoding = Encoding.UTF8;
-                client.BaseAddress = "https://acs.example";
+                client.BaseAddress = System.Configuration.ConfigurationManager.AppSettings["BriefingTokenAddress"];
                 var values = new NameValueCollection();
                 values.Add("wrap_name", "owner");
                 values.Add("wrap_password", "YOUR_WRAP_PASSWORD");
@@ -555,7 +555,7 @@ namespace PelvaTix
                 // values joined by a slash, for example "MM-dd-yyyy/MM-dd-yyyy".
                 string filterdate = DateTime.Now.ToString("MM-dd-yyyy") + "/" + DateTime.Now.AddDays(1).ToString("MM-dd-yyyy");;
 
-                string startPage = client.DownloadString(new Uri("https://relay.example/briefings/getcenterdetail/Site/" + filterdate));
+                string startPage = client.DownloadString(new Uri(System.Configuration.ConfigurationManager.AppSettings["BriefingServiceAddress"] + filterdate));
                 JObject dyn = JObject.Parse(startPage);
                 // The cast throws if "Briefings" is missing or not an array. That exception ends
                 // the refresh through the catch.
