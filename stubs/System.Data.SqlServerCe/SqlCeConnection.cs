@@ -16,7 +16,7 @@ namespace System.Data.SqlServerCe
 
         static SqlCeConnection()
         {
-            // Binds Microsoft.Data.Sqlite to the system's libsqlite3.
+            // Binds Microsoft.Data.Sqlite to the SQLite library of the referenced bundle.
             SQLitePCL.Batteries_V2.Init();
         }
 
