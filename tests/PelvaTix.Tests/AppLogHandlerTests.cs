@@ -10,23 +10,8 @@ namespace PelvaTix.Tests
     /// The activity log through AppLogHandler with no stage, in a temp working directory that
     /// holds its AppLog.sdf and the exported CSV.
     /// </summary>
-    public class AppLogHandlerTests : IDisposable
+    public class AppLogHandlerTests : WorkingDirectoryTest
     {
-        string oldDirectory = Environment.CurrentDirectory;
-        string directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-
-        public AppLogHandlerTests()
-        {
-            Directory.CreateDirectory(directory);
-            Environment.CurrentDirectory = directory;
-        }
-
-        public void Dispose()
-        {
-            Environment.CurrentDirectory = oldDirectory;
-            Directory.Delete(directory, true);
-        }
-
         string[] Export(AppLogHandler log)
         {
             log.ExportLogReport();

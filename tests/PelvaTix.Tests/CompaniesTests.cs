@@ -15,16 +15,12 @@ namespace PelvaTix.Tests
     /// started as its own process on a free localhost port), in a temp working directory with its
     /// own Resources/Companies.xml and a data file of briefings dated yesterday, today, tomorrow.
     /// </summary>
-    public class CompaniesTests : IDisposable
+    public class CompaniesTests : WorkingDirectoryTest
     {
-        string oldDirectory = Environment.CurrentDirectory;
-        string directory = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         List<Process> services = new List<Process>();
 
         public CompaniesTests()
         {
-            Directory.CreateDirectory(Path.Combine(directory, "Resources"));
-            Environment.CurrentDirectory = directory;
             File.WriteAllText("Resources/Companies.xml", "<Companies><Company Text=\"Old Co\" /></Companies>");
             File.WriteAllLines("Briefings.txt", new[]
             {
@@ -34,15 +30,14 @@ namespace PelvaTix.Tests
             });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             foreach (Process service in services)
             {
                 service.Kill();
                 service.WaitForExit();
             }
-            Environment.CurrentDirectory = oldDirectory;
-            Directory.Delete(directory, true);
+            base.Dispose();
         }
 
         /// <summary>

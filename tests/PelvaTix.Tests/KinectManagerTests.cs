@@ -13,22 +13,11 @@ namespace PelvaTix.Tests
     /// Each test works in its own directory holding a copy of Resources/Kinect.xml (6, 6, 6 zones
     /// of 144 px, camera n at position n, window 0..639 x 0..479, depth 500..3000 mm).
     /// </summary>
-    public class KinectManagerTests : IDisposable
+    public class KinectManagerTests : WorkingDirectoryTest
     {
-        string oldDirectory = Environment.CurrentDirectory;
-        string directory = Path.Combine(Path.GetTempPath(), "KinectManagerTests" + Guid.NewGuid().ToString("N"));
-
         public KinectManagerTests()
         {
-            Directory.CreateDirectory(Path.Combine(directory, "Resources"));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Kinect.xml"), Path.Combine(directory, "Resources", "Kinect.xml"));
-            Environment.CurrentDirectory = directory;
-        }
-
-        public void Dispose()
-        {
-            Environment.CurrentDirectory = oldDirectory;
-            Directory.Delete(directory, true);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "Kinect.xml"), "Resources/Kinect.xml");
         }
 
         static int[] LitZones(KinectManager manager)
