@@ -12,6 +12,7 @@ namespace PelvaTix
     public class TextSprite : Sprite
     {
         public TextBlock textblock;
+        private double opacity;
 
         /// <summary>
         /// A lineHeight of 0 leaves the line height unset, since WPF rejects 0. textAlign is a
@@ -28,6 +29,7 @@ namespace PelvaTix
             textblock.Width = blockWidth;
             textblock.Height = blockHeight;
             textblock.Opacity = opacity;
+            this.opacity = opacity;
             textblock.TextWrapping = TextWrapping.Wrap;
             textblock.TextAlignment = (TextAlignment)Enum.Parse(typeof(TextAlignment), textAlign, true);
             if (lineHeight > 0)
@@ -39,12 +41,14 @@ namespace PelvaTix
         }
 
         /// <summary>
-        /// Puts the text back on the stage canvas if a clear took it off; the current style's
-        /// ZIndex, if any, sets its layer.
+        /// Puts the text back on the stage canvas if a clear took it off, at the opacity that
+        /// stage.xml gives it, which a fade may have changed; the current style's ZIndex, if any,
+        /// sets its layer.
         /// </summary>
         public override void Play()
         {
             base.Play();
+            textblock.Opacity = opacity;
             if (!Stage.canvas.Children.Contains(textblock))
             {
                 Stage.canvas.Children.Add(textblock);

@@ -108,7 +108,7 @@ namespace PelvaTix
                         stage.timeline.MoveTo(399999);
                         stage.Play();
                     }
-                    else if (!string.IsNullOrEmpty(context.Request.QueryString["companyName"]))
+                    else if (context.Request.QueryString["companyName"] != null)
                     {
                         stage.inWelcomeTakeover = false;
                         stage.takeoverCompanyName = WebUtility.UrlDecode(context.Request.QueryString["companyName"]);
