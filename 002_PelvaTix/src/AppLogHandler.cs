@@ -82,6 +82,7 @@ namespace PelvaTix
         public void Start()
         {
             isLogging = true;
+            Stopwatch passTimer = Stopwatch.StartNew();
 
             // Blocks the calling thread until Stop is called, so it must run on its own thread and
             // not on the UI thread.
@@ -91,11 +92,11 @@ namespace PelvaTix
 
                 if (stage.kinectManager.kinectPlayers.Count > 0)
                 {
-                    // Counts loop passes, not milliseconds; Sleep(1) usually lasts longer than 1
-                    // ms, so this is only a rough measure of active time within the 10000 ms
-                    // interval.
-                    ActiveTime++;
+                    // Adds the milliseconds that this pass really took, as Sleep(1) usually lasts
+                    // longer than 1 ms, so the total is comparable to the 10000 ms interval.
+                    ActiveTime += passTimer.Elapsed.TotalMilliseconds;
                 }
+                passTimer.Restart();
 
                 // ActiveTime is cleared after every interval, so each row holds the activity of
                 // one interval only.

@@ -41,8 +41,8 @@ namespace PelvaTix
 
             Arguments = args;
 
-            // A missing or malformed argument leaves the fields read so far and zero for the rest,
-            // so a zero Count creates no rings.
+            // A missing or malformed argument stops the load with an error that names this
+            // behaviour.
             try
             {
                 startX = double.Parse(args["Left"]);
@@ -60,9 +60,9 @@ namespace PelvaTix
                     repeat = true;
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
 
@@ -637,6 +637,8 @@ namespace PelvaTix
                         if (wave.kz.TimeTick == 1 && wave.curTick > 0)
                         {
                             ribbonLine.kinectWaves.Remove(wave);
+                            // The next wave has moved into this index, so it is looked at next.
+                            ww--;
                         }
                     }
 

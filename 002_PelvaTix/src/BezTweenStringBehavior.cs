@@ -169,7 +169,7 @@ namespace PelvaTix
         /// </summary>
         public BezTweenStringBehavior(String id, Sprite sprite, Dictionary<String, String> args)
         {
-            this.BehaviorType = SpriteBehavior.Type.RibbonBehavior;
+            this.BehaviorType = SpriteBehavior.Type.BezTweenStringBehavior;
             this.ID = id;
             this.Sprite = sprite;
             this.Arguments = args;
@@ -700,8 +700,9 @@ namespace PelvaTix
             // stays in range.
             netYArray[mzkz - 1] = netY;
 
-            // UpdateSprite passes 4 for strings 4, 4b, 2b and 4c. That advances the string-4
-            // travel knots four steps per guide cycle instead of one.
+            // UpdateSprite passes 4 for strings 4, 4b and 4c, and 2 for strings 2 and 2b. That
+            // advances the string-4 travel knots three steps per guide cycle and the string-2
+            // knots two.
             if (mzkz == 1)
             {
                 ppWaveTravelR++;
@@ -1819,9 +1820,9 @@ namespace PelvaTix
                 ppGuideBz3 = makeNextBTS(ppGuideBz3, 3);
                 ppGuideBz4 = makeNextBTS(ppGuideBz4, 4);
                 ppGuideBz4b = makeNextBTS(ppGuideBz4b, 4);
-                // String 2b passes 4 rather than 2. Its settling therefore clears the zone-4
-                // flags, and it rides the string-4 travel knots.
-                ppGuideBz2b = makeNextBTS(ppGuideBz2b, 4);
+                // String 2b shares zone pair 2 with string 2, so its settling clears the zone-2
+                // flags, and it rides the string-2 travel knots.
+                ppGuideBz2b = makeNextBTS(ppGuideBz2b, 2);
                 ppGuideBz4c = makeNextBTS(ppGuideBz4c, 4);
                 ppGuideBz5 = makeNextBTS(ppGuideBz5, 5);
                 ppGuideBz6 = makeNextBTS(ppGuideBz6, 6);
@@ -2137,11 +2138,11 @@ namespace PelvaTix
             for (var i = 1; i < n - 1; ++i)
                 rhs[i] = 4 * knots[i].X + 2 * knots[i + 1].X;
 
-            // These are the end rows of the system. The first row uses the natural-end condition
-            // (second derivative 0 at the start). The last row is solved with diagonal 2 in
-            // GetFirstControlPoints.
+            // These are the end rows of the system. Both use the natural-end condition (second
+            // derivative 0 at the start and at the end knot). The last row is solved with
+            // diagonal 3.5 in GetFirstControlPoints.
             rhs[0] = knots[0].X + 2 * knots[1].X;
-            rhs[n - 1] = 3 * knots[n - 1].X;
+            rhs[n - 1] = (8 * knots[n - 1].X + knots[n].X) / 2.0;
 
             var xControl = GetFirstControlPoints(rhs);
 
@@ -2150,7 +2151,7 @@ namespace PelvaTix
                 rhs[i] = 4 * knots[i].Y + 2 * knots[i + 1].Y;
 
             rhs[0] = knots[0].Y + 2 * knots[1].Y;
-            rhs[n - 1] = 3 * knots[n - 1].Y;
+            rhs[n - 1] = (8 * knots[n - 1].Y + knots[n].Y) / 2.0;
 
             var yControl = GetFirstControlPoints(rhs);
 
@@ -2171,7 +2172,7 @@ namespace PelvaTix
         }
 
         /// <summary>
-        /// Solves the tridiagonal system with a diagonal of 2, 4, …, 4, 2 and off-diagonals of 1,
+        /// Solves the tridiagonal system with a diagonal of 2, 4, …, 4, 3.5 and off-diagonals of 1,
         /// using the Thomas algorithm in O(n). It requires rhs.Length ≥ 1. With length 1 it returns
         /// rhs[0] / 2.
         /// </summary>
@@ -2187,9 +2188,9 @@ namespace PelvaTix
             for (var i = 1; i < n; i++) // Decomposition and forward substitution. 
             {
                 tmp[i] = 1 / b;
-                // Only the last row uses the diagonal 2 instead of 4, matching the end-row form
+                // Only the last row uses the diagonal 3.5 instead of 4, matching the end-row form
                 // built by the caller.
-                b = ((i < n - 1) ? 4.0 : 2.0) - tmp[i];
+                b = ((i < n - 1) ? 4.0 : 3.5) - tmp[i];
                 x[i] = (rhs[i] - x[i - 1]) / b;
             }
 

@@ -29,8 +29,8 @@ namespace PelvaTix
             this.Sprite = sprite;
             this.Arguments = args;
 
-            // If an argument is missing or cannot be parsed, parsing stops there. Every value not
-            // yet set stays 0, and the exception is ignored.
+            // A missing or malformed argument stops the load with an error that names this
+            // behaviour.
             try
             {
                 // Opacities are stored on a 0 to 100 scale and scaled back by 0.01 when applied.
@@ -41,6 +41,7 @@ namespace PelvaTix
             }
             catch (Exception e)
             {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
             // Speed is used as a step count, so larger values fade more slowly.

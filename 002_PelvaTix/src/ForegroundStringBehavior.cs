@@ -74,12 +74,15 @@ namespace PelvaTix
         {                    			
 			PathSprite s = (PathSprite)Sprite;
 						
-			// Clear all waves
-			if ((stringLines[0].stringWaves.Count > 0) && (stringLines[0].stringWaves[0].currentDirection == 0))
+			// Clear all waves of each line whose first wave has finished
+			foreach (ForegroundStringLine fl in stringLines)
 			{
-				while (stringLines[0].stringWaves.Count > 0)
+				if ((fl.stringWaves.Count > 0) && (fl.stringWaves[0].currentDirection == 0))
 				{
-					stringLines[0].stringWaves.Remove(stringLines[0].stringWaves[0]);
+					while (fl.stringWaves.Count > 0)
+					{
+						fl.stringWaves.Remove(fl.stringWaves[0]);
+					}
 				}
 			}
             				
@@ -93,7 +96,7 @@ namespace PelvaTix
 				{
 					stringLines[i].AddWave(1296);
 					
-					ForegroundStringWave fw = stringLines[i].stringWaves[0];					
+					ForegroundStringWave fw = stringLines[i].stringWaves[stringLines[i].stringWaves.Count - 1];
 					fw.maxHeight = r.Next(500, 850) - (i * r.Next(20,40));
 					fw.maxDepth = 100 - (10 * i);
 					fw.riseSpeed = 10 + (3 * i);					

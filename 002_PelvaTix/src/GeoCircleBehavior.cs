@@ -60,10 +60,9 @@ namespace PelvaTix
             PathSprite ps = (PathSprite)this.Sprite;
 
             int startCil = 0;
-            // Finds the first dot that has not been drawn yet. The loop stops one short of the
-            // end, so the last dot is never picked as the start. When every earlier dot is already
-            // drawn, startCil stays 0.
-            for (int i = 0; i < GeoCircles.Count - 1; i++)
+            // Finds the first dot that has not been drawn yet. When every dot is already drawn,
+            // startCil stays 0.
+            for (int i = 0; i < GeoCircles.Count; i++)
             {
                 if (this.GeoCircles[i].path == null)
                 {
@@ -112,9 +111,8 @@ namespace PelvaTix
                 {
                     KinectManager.KinectZone kinectZone = null;
                     // A dot takes the tint of every zone whose horizontal span holds its x, and
-                    // the last matching zone wins. The loop bound leaves out the final zone in the
-                    // list.
-                    for (int iz = 0; iz < ps.Stage.kinectManager.kinectZones.Count - 1; iz++)
+                    // the last matching zone wins.
+                    for (int iz = 0; iz < ps.Stage.kinectManager.kinectZones.Count; iz++)
                     {
                         LinearGradientBrush lgb2 = new LinearGradientBrush();
                         kinectZone = ps.Stage.kinectManager.kinectZones[iz];

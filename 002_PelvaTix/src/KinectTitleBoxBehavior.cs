@@ -30,8 +30,8 @@ namespace PelvaTix
             this.ID = id;
             this.Sprite = sprite;
             this.Arguments = args;
-            // Missing or malformed arguments are ignored here, leaving empty zones, an empty
-            // message list or a zero origin.
+            // A missing or malformed argument stops the load with an error that names this
+            // behaviour.
             try
             {
                 this.TextSprite = args["TextSprite"];
@@ -42,14 +42,15 @@ namespace PelvaTix
                     this.KinectZones.Add(z);
                 }
 
-                // TransformOrigin is given as "x,y" integers; WPF reads RenderTransformOrigin as a
-                // fraction of the element size, so only 0 or 1 are meaningful.
-                this.transformOrigin = new Point(Int32.Parse(args["TransformOrigin"].Split(',')[0]), Int32.Parse(args["TransformOrigin"].Split(',')[1]));
+                // TransformOrigin is given as "x,y"; WPF reads RenderTransformOrigin as a
+                // fraction of the element size, so "0.5,0.5" is the centre of the box.
+                this.transformOrigin = new Point(Double.Parse(args["TransformOrigin"].Split(',')[0]), Double.Parse(args["TransformOrigin"].Split(',')[1]));
                 this.Messages = XMLUtilities.LoadMessages(args["MessageFile"]);
                 
             }
             catch (Exception e)
             {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
         }
 
@@ -59,6 +60,9 @@ namespace PelvaTix
         {
             this.curSize = 0;
             this.curStep = 0;
+            // The box stays shut until a player is found again.
+            this.scaleFrom = 0;
+            this.scaleTo = 0;
         }
 
         public override void UpdateSprite()
@@ -117,11 +121,11 @@ namespace PelvaTix
                 }
                 // Message cycling starts 30 frames after the growth ends: fully visible from 10 to
                 // 30, fading out from 31 to 39, and at 40 a new message is picked and faded in
-                // from 0 to 9.
+                // from 0 to 10.
                 if (curStep >= steps + 30)
                 {
                     textCounter++;
-                    if (textCounter < 10)
+                    if (textCounter <= 10)
                         ts.textblock.Opacity = textCounter / 10;
 
                     if (textCounter > 30 && textCounter < 40)

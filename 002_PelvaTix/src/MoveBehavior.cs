@@ -31,8 +31,8 @@ namespace PelvaTix
             this.Sprite = sprite;
             this.Arguments = args;
 
-            // If an argument is missing or cannot be parsed, parsing stops there and the values
-            // not yet set stay 0.
+            // A missing or malformed argument stops the load with an error that names this
+            // behaviour.
             try
             {
                 this.startX= double.Parse(args["StartLeft"]);
@@ -44,6 +44,7 @@ namespace PelvaTix
             }
             catch (Exception e)
             {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
         }
 

@@ -69,8 +69,8 @@ namespace PelvaTix
 
             List<Point> newPoints;
 
-            // If an argument is missing or cannot be parsed, the remaining values keep their
-            // defaults. Empty guide names then reach GetPointsFromResource.
+            // A missing or malformed argument stops the load with an error that names this
+            // behaviour.
             try
             {
                 this.topY = double.Parse(args["TopY"]);
@@ -83,6 +83,7 @@ namespace PelvaTix
             }
             catch (Exception e)
             {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
             List<Point> pPoints = PathUtilities.GetPointsFromResource(this.topGuideResource);

@@ -32,9 +32,8 @@ namespace PelvaTix {
             this.Sprite = sprite;
             this.Arguments = args;
 
-            // Any missing key or parse failure stops parsing at that point. Fields set before it
-            // are kept and all later ones keep their defaults. Speed is read last, so it stays 0
-            // whenever an earlier key fails to parse.
+            // Any missing key or parse failure stops the load with an error that names this
+            // behaviour.
             try { //try to fetch some arguments from the sprite
 
                 // Only StartLeft is checked, yet StartTop, EndLeft and EndTop are read without a
@@ -109,8 +108,8 @@ namespace PelvaTix {
 
                 speed = Double.Parse(args["Speed"]);
                 
-            } catch (Exception ) {
-				;
+            } catch (Exception e) {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
             // Without a path resource the route is a single leg from the start point to the end
@@ -371,6 +370,7 @@ namespace PelvaTix {
                 linePoints.Add(new Point((double)x, (double)y));
             }
             else if (!doneDrawing) {
+                l.curPoint = l.endPoint;
                 linePoints.Add(new Point(l.startPoint.X, l.startPoint.Y));
                 linePoints.Add(new Point(l.endPoint.X, l.endPoint.Y));
             }
@@ -399,7 +399,7 @@ namespace PelvaTix {
                 linePoints.Add(new Point((double)x, (double)y));
                 linePoints.Add(new Point(l.endPoint.X, l.endPoint.Y));
             }
-            else if (curStep < segment.drawSegsteps) {
+            else if (!doneDrawing && curStep < segment.drawSegsteps) {
                 linePoints.Add(new Point(l.startPoint.X, l.startPoint.Y));
                 double x = AnimationUtilities.Tween(curStep, l.startPoint.X, l.endPoint.X, segment.drawSegsteps);
                 double y = AnimationUtilities.Tween(curStep, l.startPoint.Y, l.endPoint.Y, segment.drawSegsteps);
@@ -407,6 +407,7 @@ namespace PelvaTix {
                 linePoints.Add(new Point((double)x, (double)y));
             }
             else if (!doneDrawing) {
+                l.curPoint = l.endPoint;
                 linePoints.Add(new Point(l.startPoint.X, l.startPoint.Y));
                 linePoints.Add(new Point(l.endPoint.X, l.endPoint.Y));
             }
@@ -470,6 +471,12 @@ namespace PelvaTix {
                 headPoints.Add(new Point(route.curPoint.X - 50, route.curPoint.Y));
                 headPoints.Add(new Point(route.curPoint.X + 50, route.curPoint.Y));
 
+            }
+
+            // A diagonal or zero-length leg gets no head.
+            if (headPoints.Count == 0) {
+                p.Data = null;
+                return;
             }
 
             // Only the solid head and corner are filled. The multiline head is strokes only.
@@ -624,10 +631,10 @@ namespace PelvaTix {
                 }
                 else { //going left
 
-                    headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y));
-                    headPoints.Add(new Point(nextRoute.startPoint.X + 23, nextRoute.startPoint.Y));
-                    headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y - 48));
-                    headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y));
+                    headPoints.Add(new Point(nextRoute.startPoint.X + 25, nextRoute.startPoint.Y));
+                    headPoints.Add(new Point(nextRoute.startPoint.X - 23, nextRoute.startPoint.Y));
+                    headPoints.Add(new Point(nextRoute.startPoint.X + 25, nextRoute.startPoint.Y - 48));
+                    headPoints.Add(new Point(nextRoute.startPoint.X + 25, nextRoute.startPoint.Y));
 
                 }
 
@@ -637,16 +644,16 @@ namespace PelvaTix {
 
                     headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y));
                     headPoints.Add(new Point(nextRoute.startPoint.X + 23, nextRoute.startPoint.Y));
-                    headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y - 48));
+                    headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y + 48));
                     headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y));
 
                 }
                 else { //going left
 
-                    headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y));
-                    headPoints.Add(new Point(nextRoute.startPoint.X + 23, nextRoute.startPoint.Y));
-                    headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y - 48));
-                    headPoints.Add(new Point(nextRoute.startPoint.X - 25, nextRoute.startPoint.Y));
+                    headPoints.Add(new Point(nextRoute.startPoint.X + 25, nextRoute.startPoint.Y));
+                    headPoints.Add(new Point(nextRoute.startPoint.X - 23, nextRoute.startPoint.Y));
+                    headPoints.Add(new Point(nextRoute.startPoint.X + 25, nextRoute.startPoint.Y + 48));
+                    headPoints.Add(new Point(nextRoute.startPoint.X + 25, nextRoute.startPoint.Y));
 
                 }
             }//up arrow
@@ -689,8 +696,11 @@ namespace PelvaTix {
                 }
             }//left arrow
 
-            
-
+            // A diagonal or zero-length previous leg gets no corner.
+            if (headPoints.Count == 0) {
+                p.Data = null;
+                return;
+            }
 
             p.Fill = new SolidColorBrush(c);
 

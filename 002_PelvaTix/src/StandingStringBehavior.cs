@@ -26,7 +26,7 @@ namespace PelvaTix
 
         public StandingStringBehavior(string id, Sprite sprite, Dictionary<string, string> args)
         {
-            BehaviorType = Type.RibbonBehavior;
+            BehaviorType = Type.StandingStringBehavior;
             ID = id;
             Sprite = sprite;
 			Arguments = args;

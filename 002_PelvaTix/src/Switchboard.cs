@@ -57,6 +57,9 @@ namespace PelvaTix
                 myRY = ran.Next(100, 980);
                 startY = (double)myRY;
                 frequency = Double.Parse(args["WaveFrequency"]);
+                // A wave needs a width; with 0 the drawing loop would never end.
+                if (frequency == 0)
+                    throw new ArgumentOutOfRangeException("WaveFrequency");
                 height = Double.Parse(args["MaxHeight"]);
                 speed = Double.Parse(args["TravelSpeed"]);
                 length = 1000;
@@ -64,7 +67,9 @@ namespace PelvaTix
                 startX = 0;
             }
             catch (Exception e)
-            { }
+            {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
+            }
         }
 
         public override void UpdateSprite()
@@ -576,6 +581,8 @@ namespace PelvaTix
                         gl.timeTick = 0;
                         ActiveLines.Remove(gl);
                         gl = null;
+                        // The next line has moved into this index, so it is looked at next.
+                        i--;
                     }
                 }
 
@@ -585,7 +592,7 @@ namespace PelvaTix
             {
                 Random r = userS.Stage.random;
                 KinectManager.KinectZone iks = null;
-                for (int k = 0; k < userS.Stage.kinectManager.kinectZones.Count - 1; k++)
+                for (int k = 0; k < userS.Stage.kinectManager.kinectZones.Count; k++)
                 {
                     iks = userS.Stage.kinectManager.kinectZones[k];
                     double dur = iks.duration;

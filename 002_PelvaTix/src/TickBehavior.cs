@@ -88,8 +88,8 @@ namespace PelvaTix
             random = sprite.Stage.random;
             doneFalling = false;
             fallingDelay = 0;
-            // A missing key or an unparsable number stops parsing at that point. The remaining
-            // fields keep their default of zero and no error is raised.
+            // A missing key or an unparsable number stops the load with an error that names this
+            // behaviour.
             try
             {
                 this.startY = double.Parse(args["Top"]);
@@ -99,8 +99,9 @@ namespace PelvaTix
                 this.height = double.Parse(args["WaveHeight"]);
                 this.speed = double.Parse(args["Speed"]);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
             // One tick stack and one weight list per zone, so kinectZoneTicks[z] and
@@ -575,12 +576,14 @@ namespace PelvaTix
 
             for (int j = 0; j < colorWeights.Count; j++)
             {
-                // This returns the first color whose own weight is below r, not a position in a
-                // running total. For zone 2 with r = 50, CYAN (68) is skipped and TEAL (2) is
-                // returned. When nothing matches, the first entry is used.
-                if (colorWeights[j].weight >= 0 && colorWeights[j].weight < r)
+                // Walks the running total of the weights and returns the color whose share holds
+                // r. For zone 2, r = 0..67 gives CYAN, 68..69 TEAL and 70 GREEN. When nothing
+                // matches, the first entry is used.
+                if (colorWeights[j].weight >= 0)
                 {
-                    return colorWeights[j].color;
+                    if (r < colorWeights[j].weight)
+                        return colorWeights[j].color;
+                    r -= colorWeights[j].weight;
                 }
             }
             return colorWeights[0].color;

@@ -38,17 +38,20 @@ namespace PelvaTix
             this.Sprite = sprite;
             this.Arguments = args;
 
-            // A missing or bad key stops parsing, and the fields after it stay zero. A frequency
-            // of zero makes the wave math divide by zero.
+            // A missing or bad key, or a frequency of zero, which the wave math divides by,
+            // stops the load with an error that names this behaviour.
             try
             {
                 this.startY = double.Parse(args["Top"]);
                 this.frequency = double.Parse(args["WaveFrequency"]);
+                if (this.frequency == 0)
+                    throw new ArgumentOutOfRangeException("WaveFrequency");
                 this.height = double.Parse(args["MaxHeight"]);
                 this.speed = double.Parse(args["TravelSpeed"]);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
 

@@ -56,8 +56,9 @@ namespace PelvaTix
                 this.topGuideResource2 = args["TopGuide2"];
                 this.bottomGuideResource2 = args["BottomGuide2"];
             }
-            catch (Exception ex)
+            catch (Exception e)
             {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
             List<Point> topPoints = PathUtilities.GetPointsFromResource(this.topGuideResource1);

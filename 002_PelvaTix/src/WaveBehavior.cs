@@ -37,9 +37,13 @@ namespace PelvaTix
                 this.spacing = double.Parse(args["Spacing"]);
                 this.lineCount = double.Parse(args["Count"]);
                 this.frequency = double.Parse(args["WaveFrequency"]);
+                // A wave needs a width; with 0 the drawing loop would never end.
+                if (this.frequency == 0)
+                    throw new ArgumentOutOfRangeException("WaveFrequency");
                 this.height = double.Parse(args["WaveHeight"]);
                 this.speed = double.Parse(args["Speed"]);
             } catch(Exception e) {
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
             for (int i = 0; i < lineCount; i++)

@@ -34,7 +34,7 @@ namespace PelvaTix
                 this.endY = double.Parse(args["EndTop"]);
                 this.speed = double.Parse(args["Speed"]);
             } catch(Exception e) {
-
+                throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
             steps = speed;
