@@ -322,11 +322,11 @@ namespace PelvaTix
                     // The frame bitmap is cloned before locking so LockBits works on a private
                     // copy; the clone is disposed when the block ends, after its pixels have been
                     // copied into the WriteableBitmap.
-                    using (var memory = (Bitmap)e.FrameImage1.Clone())
+                    using (var frame = (Bitmap)e.FrameImage1.Clone())
                     {
-                            var bitmapSource = new WriteableBitmap(memory.Width, memory.Height, 72, 72, PixelFormats.Bgra32, null);
-                            var bitmapData = memory.LockBits(
-                                new System.Drawing.Rectangle(0, 0, memory.Width, memory.Height),
+                            var bitmapSource = new WriteableBitmap(frame.Width, frame.Height, 72, 72, PixelFormats.Bgra32, null);
+                            var bitmapData = frame.LockBits(
+                                new System.Drawing.Rectangle(0, 0, frame.Width, frame.Height),
                                 ImageLockMode.ReadOnly,
                                 System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                             // Buffer size is height * width * 4 because both formats are 32 bits
@@ -336,37 +336,37 @@ namespace PelvaTix
                             bitmapSource.WritePixels(new Int32Rect(0, 0, bitmapSource.PixelWidth, bitmapSource.PixelHeight), bitmapData.Scan0, bitmapSource.PixelHeight * bitmapSource.PixelWidth * 4, bitmapData.Stride);
                             // UnlockBits must follow WritePixels; Scan0 is only valid while the
                             // bits are locked.
-                            memory.UnlockBits(bitmapData);
+                            frame.UnlockBits(bitmapData);
                             KinectImage1.Source = bitmapSource;
                     }
                 }));
 
                 KinectImage2.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
-                    using (var memory = (Bitmap)e.FrameImage2.Clone())
+                    using (var frame = (Bitmap)e.FrameImage2.Clone())
                     {
-                        var bitmapSource = new WriteableBitmap(memory.Width, memory.Height, 72, 72, PixelFormats.Bgra32, null);
-                        var bitmapData = memory.LockBits(
-                            new System.Drawing.Rectangle(0, 0, memory.Width, memory.Height),
+                        var bitmapSource = new WriteableBitmap(frame.Width, frame.Height, 72, 72, PixelFormats.Bgra32, null);
+                        var bitmapData = frame.LockBits(
+                            new System.Drawing.Rectangle(0, 0, frame.Width, frame.Height),
                             ImageLockMode.ReadOnly,
                             System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                         bitmapSource.WritePixels(new Int32Rect(0, 0, bitmapSource.PixelWidth, bitmapSource.PixelHeight), bitmapData.Scan0, bitmapSource.PixelHeight * bitmapSource.PixelWidth * 4, bitmapData.Stride);
-                        memory.UnlockBits(bitmapData);
+                        frame.UnlockBits(bitmapData);
                         KinectImage2.Source = bitmapSource;
                     }
                 }));
 
                 KinectImage3.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
-                    using (var memory = (Bitmap)e.FrameImage3.Clone())
+                    using (var frame = (Bitmap)e.FrameImage3.Clone())
                     {
-                        var bitmapSource = new WriteableBitmap(memory.Width, memory.Height, 72, 72, PixelFormats.Bgra32, null);
-                        var bitmapData = memory.LockBits(
-                            new System.Drawing.Rectangle(0, 0, memory.Width, memory.Height),
+                        var bitmapSource = new WriteableBitmap(frame.Width, frame.Height, 72, 72, PixelFormats.Bgra32, null);
+                        var bitmapData = frame.LockBits(
+                            new System.Drawing.Rectangle(0, 0, frame.Width, frame.Height),
                             ImageLockMode.ReadOnly,
                             System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                         bitmapSource.WritePixels(new Int32Rect(0, 0, bitmapSource.PixelWidth, bitmapSource.PixelHeight), bitmapData.Scan0, bitmapSource.PixelHeight * bitmapSource.PixelWidth * 4, bitmapData.Stride);
-                        memory.UnlockBits(bitmapData);
+                        frame.UnlockBits(bitmapData);
                         KinectImage3.Source = bitmapSource;
                     }
                 }));
@@ -403,41 +403,41 @@ namespace PelvaTix
                 i = i + 1;
             }
 
-            txtPosition1.Text = xdoc.Element("config").Element("CameraID1Position").Value.ToString();
-            txtPosition2.Text = xdoc.Element("config").Element("CameraID2Position").Value.ToString();
-            txtPosition3.Text = xdoc.Element("config").Element("CameraID3Position").Value.ToString();
+            txtPosition1.Text = xdoc.Element("config").Element("CameraID1Position").Value;
+            txtPosition2.Text = xdoc.Element("config").Element("CameraID2Position").Value;
+            txtPosition3.Text = xdoc.Element("config").Element("CameraID3Position").Value;
 
-            txtZones1.Text = xdoc.Element("config").Element("Zones1").Value.ToString();
-            txtMaxDepth1.Text = xdoc.Element("config").Element("MaxDepth1").Value.ToString();
-            txtMinDepth1.Text = xdoc.Element("config").Element("MinDepth1").Value.ToString();
-            txtBlobSize1.Text = xdoc.Element("config").Element("BlobSize1").Value.ToString();
-            txtMaxX1.Text = xdoc.Element("config").Element("MaxX1").Value.ToString();
-            txtMinX1.Text = xdoc.Element("config").Element("MinX1").Value.ToString();
-            txtMaxY1.Text = xdoc.Element("config").Element("MaxY1").Value.ToString();
-            txtMinY1.Text = xdoc.Element("config").Element("MinY1").Value.ToString();
-            txtSensorAngle1.Text = xdoc.Element("config").Element("SensorAngle1").Value.ToString();
+            txtZones1.Text = xdoc.Element("config").Element("Zones1").Value;
+            txtMaxDepth1.Text = xdoc.Element("config").Element("MaxDepth1").Value;
+            txtMinDepth1.Text = xdoc.Element("config").Element("MinDepth1").Value;
+            txtBlobSize1.Text = xdoc.Element("config").Element("BlobSize1").Value;
+            txtMaxX1.Text = xdoc.Element("config").Element("MaxX1").Value;
+            txtMinX1.Text = xdoc.Element("config").Element("MinX1").Value;
+            txtMaxY1.Text = xdoc.Element("config").Element("MaxY1").Value;
+            txtMinY1.Text = xdoc.Element("config").Element("MinY1").Value;
+            txtSensorAngle1.Text = xdoc.Element("config").Element("SensorAngle1").Value;
             chkReverseImage1.IsChecked = bool.Parse(xdoc.Element("config").Element("ReverseImage1").Value);
 
-            txtZones2.Text = xdoc.Element("config").Element("Zones2").Value.ToString();
-            txtMaxDepth2.Text = xdoc.Element("config").Element("MaxDepth2").Value.ToString();
-            txtMinDepth2.Text = xdoc.Element("config").Element("MinDepth2").Value.ToString();
-            txtBlobSize2.Text = xdoc.Element("config").Element("BlobSize2").Value.ToString();
-            txtMaxX2.Text = xdoc.Element("config").Element("MaxX2").Value.ToString();
-            txtMinX2.Text = xdoc.Element("config").Element("MinX2").Value.ToString();
-            txtMaxY2.Text = xdoc.Element("config").Element("MaxY2").Value.ToString();
-            txtMinY2.Text = xdoc.Element("config").Element("MinY2").Value.ToString();
-            txtSensorAngle2.Text = xdoc.Element("config").Element("SensorAngle2").Value.ToString();
+            txtZones2.Text = xdoc.Element("config").Element("Zones2").Value;
+            txtMaxDepth2.Text = xdoc.Element("config").Element("MaxDepth2").Value;
+            txtMinDepth2.Text = xdoc.Element("config").Element("MinDepth2").Value;
+            txtBlobSize2.Text = xdoc.Element("config").Element("BlobSize2").Value;
+            txtMaxX2.Text = xdoc.Element("config").Element("MaxX2").Value;
+            txtMinX2.Text = xdoc.Element("config").Element("MinX2").Value;
+            txtMaxY2.Text = xdoc.Element("config").Element("MaxY2").Value;
+            txtMinY2.Text = xdoc.Element("config").Element("MinY2").Value;
+            txtSensorAngle2.Text = xdoc.Element("config").Element("SensorAngle2").Value;
             chkReverseImage2.IsChecked = bool.Parse(xdoc.Element("config").Element("ReverseImage2").Value);
 
-            txtZones3.Text = xdoc.Element("config").Element("Zones3").Value.ToString();
-            txtMaxDepth3.Text = xdoc.Element("config").Element("MaxDepth3").Value.ToString();
-            txtMinDepth3.Text = xdoc.Element("config").Element("MinDepth3").Value.ToString();
-            txtBlobSize3.Text = xdoc.Element("config").Element("BlobSize3").Value.ToString();
-            txtMaxX3.Text = xdoc.Element("config").Element("MaxX3").Value.ToString();
-            txtMinX3.Text = xdoc.Element("config").Element("MinX3").Value.ToString();
-            txtMaxY3.Text = xdoc.Element("config").Element("MaxY3").Value.ToString();
-            txtMinY3.Text = xdoc.Element("config").Element("MinY3").Value.ToString();
-            txtSensorAngle3.Text = xdoc.Element("config").Element("SensorAngle3").Value.ToString();
+            txtZones3.Text = xdoc.Element("config").Element("Zones3").Value;
+            txtMaxDepth3.Text = xdoc.Element("config").Element("MaxDepth3").Value;
+            txtMinDepth3.Text = xdoc.Element("config").Element("MinDepth3").Value;
+            txtBlobSize3.Text = xdoc.Element("config").Element("BlobSize3").Value;
+            txtMaxX3.Text = xdoc.Element("config").Element("MaxX3").Value;
+            txtMinX3.Text = xdoc.Element("config").Element("MinX3").Value;
+            txtMaxY3.Text = xdoc.Element("config").Element("MaxY3").Value;
+            txtMinY3.Text = xdoc.Element("config").Element("MinY3").Value;
+            txtSensorAngle3.Text = xdoc.Element("config").Element("SensorAngle3").Value;
             chkReverseImage3.IsChecked = bool.Parse(xdoc.Element("config").Element("ReverseImage3").Value);
         }
 
@@ -513,7 +513,7 @@ namespace PelvaTix
             xdoc.Save("Resources/Kinect.xml");
         }
 
-        private void Button_Click_5(object sender, RoutedEventArgs e)
+        private void SaveButton_Click(object sender, RoutedEventArgs e)
         {
             // Settings are written to disk before they are applied, so ApplySettings reads what
             // the panel just saved.

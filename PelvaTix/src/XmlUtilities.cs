@@ -431,9 +431,9 @@ namespace PelvaTix
                 }
                 double actionTimeTick = double.Parse (xmlAction.Attribute("TimeTick").Value);
                 TimelineAction.Actions action = XMLUtilities.GetActionfromString(xmlAction.Attribute("Action").Value);
-                TimelineAction newTimeline = new TimelineAction(actionTimeTick, targetSprite, action, Arguments);
+                TimelineAction newAction = new TimelineAction(actionTimeTick, targetSprite, action, Arguments);
 
-                actionsList.Add(newTimeline);
+                actionsList.Add(newAction);
             }
             return actionsList;
         }
@@ -480,8 +480,8 @@ namespace PelvaTix
             foreach (XElement xmlMessage in xmlMessages)
             {
                 Message message = new Message();
-                message.Family = xmlMessage.Attribute("Family").Value.ToString();
-                message.Text = xmlMessage.Attribute("Text").Value.ToString();
+                message.Family = xmlMessage.Attribute("Family").Value;
+                message.Text = xmlMessage.Attribute("Text").Value;
                 stage.Messages.Add(message);
             }
         }
@@ -499,7 +499,7 @@ namespace PelvaTix
             foreach (XElement xmlMessage in xmlMessages)
             {
                 Message message = new Message();
-                message.Text = xmlMessage.Attribute("Text").Value.ToString();
+                message.Text = xmlMessage.Attribute("Text").Value;
                 newList.Add(message);
             }
 
@@ -563,13 +563,13 @@ namespace PelvaTix
 
                 for (int i = 0; i < briefings.Count; ++i)
                 {
-                   var idx = briefings[i]["BriefingName"].ToString();
+                   var briefingName = briefings[i]["BriefingName"].ToString();
                    // Briefings with an empty name are skipped, so the XML and the CSV receive the
                    // same set of names, in response order.
-                   if (idx != "")
+                   if (briefingName != "")
                    {
-                        companyXML.Root.Add(new XElement("Company", new XAttribute("Text", idx)));
-                        File.AppendAllText("Resources/Companies.csv", idx + "\n");
+                        companyXML.Root.Add(new XElement("Company", new XAttribute("Text", briefingName)));
+                        File.AppendAllText("Resources/Companies.csv", briefingName + "\n");
                    }
                 }
                 // Saving only after every briefing has been handled means the XML is either fully
@@ -603,7 +603,7 @@ namespace PelvaTix
                 {
 
                     Company company = new Company();
-                    company.Text = xmlCompany.Attribute("Text").Value.ToString();
+                    company.Text = xmlCompany.Attribute("Text").Value;
                     stage.Companies.Add(company);
                 }
             }
