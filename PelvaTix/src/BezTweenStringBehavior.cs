@@ -158,8 +158,8 @@ namespace PelvaTix
         private List<Point> tempGuideA8b;
         
         /// <summary>
-        /// The settled-motion total per string, indexed by mzkz - 1. It has 18 slots, which covers
-        /// mzkz values 1 to 9 as passed from UpdateSprite.
+        /// The settled-motion total per string, indexed by stringNumber - 1. It has 18 slots, which
+        /// covers stringNumber values 1 to 9 as passed from UpdateSprite.
         /// </summary>
         private List<Double> netYArray;
 
@@ -414,13 +414,13 @@ namespace PelvaTix
             }
             for (int i = 0; i < 11; i++)
             {
-                Int32 klm = Math.Abs(kz - i);
+                Int32 distance = Math.Abs(kz - i);
                 Double ny = startY;
                 // The integer arithmetic gives exactly i × 288 (2592 / 9), so knots 0..9 span
                 // 0..2592. Knot 10 is pinned to 2592 below.
-                Double nx = i * 2592 / 9;
+                Double nx = i * Stage.STAGE_WIDTH / 9;
 
-                switch (klm)
+                switch (distance)
                 {
                     case 0:
                         ny = ny - (myForce * 4);
@@ -452,9 +452,9 @@ namespace PelvaTix
                     for (Int32 j = 0; j < this.Sprite.Stage.kinectManager.kinectZones.Count; j++)
                     {
                         KinectManager.KinectZone myZone = this.Sprite.Stage.kinectManager.kinectZones[j];
-                        Double decl = j / 2;
-                        decl = Math.Floor(decl);
-                        Int32 myZone1 = Convert.ToInt32(Math.Round(decl, 0, MidpointRounding.ToEven));
+                        Double half = j / 2;
+                        half = Math.Floor(half);
+                        Int32 myZone1 = Convert.ToInt32(Math.Round(half, 0, MidpointRounding.ToEven));
                         if (i - 1 == myZone1)
                         {
                             ny = ny - (myZone.TimeTick * 3);
@@ -475,11 +475,11 @@ namespace PelvaTix
                         break;
                     case 9:
                         ny = startY + 0;
-                        nx = 2592;
+                        nx = Stage.STAGE_WIDTH;
                         break;
                     case 10:
                         ny = startY + 0;
-                        nx = 2592;
+                        nx = Stage.STAGE_WIDTH;
                         break;
                 }
 
@@ -505,17 +505,17 @@ namespace PelvaTix
         /// records the total deviation in netYArray and, when that total falls under 200, frees the
         /// string to be triggered again.
         /// </summary>
-        public List<Point> makeNextBTS(List<Point> myGuide, Int32 mzkz)
+        public List<Point> makeNextBTS(List<Point> myGuide, Int32 stringNumber)
         {
             Double ny = 0;
             Double netY = 0;
 
             for (int i = 0; i < 11; i++)
             {
-                Int32 klm = 0;
-                // klm is not used after this point in the method.
-                klm = Math.Abs(mykz - i);
-                Double nx = i * 2592 / 9;
+                Int32 distance = 0;
+                // distance is not used after this point in the method.
+                distance = Math.Abs(mykz - i);
+                Double nx = i * Stage.STAGE_WIDTH / 9;
                 ny = startY;
 
                 // The same anchoring as in makeBTS: knots 0, 9 and 10 stay at rest and are left
@@ -527,15 +527,14 @@ namespace PelvaTix
                         break;
                     case 9:
                         ny = startY + 0;
-                        nx = 2592;
+                        nx = Stage.STAGE_WIDTH;
                         break;
                     case 10:
                         ny = startY + 0;
-                        nx = 2592;
+                        nx = Stage.STAGE_WIDTH;
                         break;
                     default:
-                        Point mpx = myGuide[i];
-                        if (mpx.Y < startY)
+                        if (myGuide[i].Y < startY)
                         {
                             // Knots exactly at rest take this branch and stay at rest, apart from
                             // any travel bump.
@@ -544,67 +543,67 @@ namespace PelvaTix
                             // shrinks from 25 to 7 from string 1 to string 8, and the L bump grows
                             // from 7 to 25. Both add downward, and an added bump also counts
                             // toward netY.
-                            if (i == ppWaveTravelR && mzkz == 1)
+                            if (i == ppWaveTravelR && stringNumber == 1)
                             {
                                 ny = ny + 25;
                             }
-                            if (i == ppWaveTravelL && mzkz == 1)
+                            if (i == ppWaveTravelL && stringNumber == 1)
                             {
                                 ny = ny + 7;
                             }
-                            if (i == ppWaveTravelR2 && mzkz == 2)
+                            if (i == ppWaveTravelR2 && stringNumber == 2)
                             {
                                 ny = ny + 22;
                             }
-                            if (i == ppWaveTravelL2 && mzkz == 2)
+                            if (i == ppWaveTravelL2 && stringNumber == 2)
                             {
                                 ny = ny + 10;
                             }
-                            if (i == ppWaveTravelR3 && mzkz == 3)
+                            if (i == ppWaveTravelR3 && stringNumber == 3)
                             {
                                 ny = ny + 20;
                             }
-                            if (i == ppWaveTravelL3 && mzkz == 3)
+                            if (i == ppWaveTravelL3 && stringNumber == 3)
                             {
                                 ny = ny + 12;
                             }
-                            if (i == ppWaveTravelR4 && mzkz == 4)
+                            if (i == ppWaveTravelR4 && stringNumber == 4)
                             {
                                 ny = ny + 17;
                             }
-                            if (i == ppWaveTravelL4 && mzkz == 4)
+                            if (i == ppWaveTravelL4 && stringNumber == 4)
                             {
                                 ny = ny + 15;
                             }
-                            if (i == ppWaveTravelR5 && mzkz == 5)
+                            if (i == ppWaveTravelR5 && stringNumber == 5)
                             {
                                 ny = ny + 15;
                             }
-                            if (i == ppWaveTravelL5 && mzkz == 5)
+                            if (i == ppWaveTravelL5 && stringNumber == 5)
                             {
                                 ny = ny + 17;
                             }
-                            if (i == ppWaveTravelR6 && mzkz == 6)
+                            if (i == ppWaveTravelR6 && stringNumber == 6)
                             {
                                 ny = ny + 12;
                             }
-                            if (i == ppWaveTravelL6 && mzkz == 6)
+                            if (i == ppWaveTravelL6 && stringNumber == 6)
                             {
                                 ny = ny + 20;
                             }
-                            if (i == ppWaveTravelR7 && mzkz == 7)
+                            if (i == ppWaveTravelR7 && stringNumber == 7)
                             {
                                 ny = ny + 10;
                             }
-                            if (i == ppWaveTravelL7 && mzkz == 7)
+                            if (i == ppWaveTravelL7 && stringNumber == 7)
                             {
                                 ny = ny + 22;
                             }
-                            if (i == ppWaveTravelR8 && mzkz == 8)
+                            if (i == ppWaveTravelR8 && stringNumber == 8)
                             {
                                 ny = ny + 7;
                             }
-                            if (i == ppWaveTravelL8 && mzkz == 8)
+                            if (i == ppWaveTravelL8 && stringNumber == 8)
                             {
                                 ny = ny + 25;
                             }
@@ -619,67 +618,67 @@ namespace PelvaTix
                             ny = startY - ((myGuide[i].Y - startY) * (ratioF * 0.9));
                             // On the upward side every travel bump is the same 10 px lift, for
                             // every string.
-                            if (i == ppWaveTravelR && mzkz == 1)
+                            if (i == ppWaveTravelR && stringNumber == 1)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelL && mzkz == 1)
+                            if (i == ppWaveTravelL && stringNumber == 1)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelR2 && mzkz == 2)
+                            if (i == ppWaveTravelR2 && stringNumber == 2)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelL2 && mzkz == 2)
+                            if (i == ppWaveTravelL2 && stringNumber == 2)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelR3 && mzkz == 3)
+                            if (i == ppWaveTravelR3 && stringNumber == 3)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelL3 && mzkz == 3)
+                            if (i == ppWaveTravelL3 && stringNumber == 3)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelR4 && mzkz == 4)
+                            if (i == ppWaveTravelR4 && stringNumber == 4)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelL4 && mzkz == 4)
+                            if (i == ppWaveTravelL4 && stringNumber == 4)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelR5 && mzkz == 5)
+                            if (i == ppWaveTravelR5 && stringNumber == 5)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelL5 && mzkz == 5)
+                            if (i == ppWaveTravelL5 && stringNumber == 5)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelR6 && mzkz == 6)
+                            if (i == ppWaveTravelR6 && stringNumber == 6)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelL6 && mzkz == 6)
+                            if (i == ppWaveTravelL6 && stringNumber == 6)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelR7 && mzkz == 7)
+                            if (i == ppWaveTravelR7 && stringNumber == 7)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelL7 && mzkz == 7)
+                            if (i == ppWaveTravelL7 && stringNumber == 7)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelR8 && mzkz == 8)
+                            if (i == ppWaveTravelR8 && stringNumber == 8)
                             {
                                 ny = ny - 10;
                             }
-                            if (i == ppWaveTravelL8 && mzkz == 8)
+                            if (i == ppWaveTravelL8 && stringNumber == 8)
                             {
                                 ny = ny - 10;
                             }
@@ -696,14 +695,14 @@ namespace PelvaTix
 
                 myGuide[i] = new Point(nx, ny);
             }
-            // When mzkz is 9, this writes slot 8. The list has 18 slots, so any mzkz from 1 to 18
-            // stays in range.
-            netYArray[mzkz - 1] = netY;
+            // When stringNumber is 9, this writes slot 8. The list has 18 slots, so any stringNumber
+            // from 1 to 18 stays in range.
+            netYArray[stringNumber - 1] = netY;
 
             // UpdateSprite passes 4 for strings 4, 4b and 4c, and 2 for strings 2 and 2b. That
             // advances the string-4 travel knots three steps per guide cycle and the string-2
             // knots two.
-            if (mzkz == 1)
+            if (stringNumber == 1)
             {
                 ppWaveTravelR++;
                 ppWaveTravelL--;
@@ -713,7 +712,7 @@ namespace PelvaTix
             if (ppWaveTravelR > 9) { ppWaveTravelR = 9; }
             if (ppWaveTravelL < 0) { ppWaveTravelL = 0; }
 
-            if (mzkz == 2)
+            if (stringNumber == 2)
             {
                 ppWaveTravelR2++;
                 ppWaveTravelL2--;
@@ -721,7 +720,7 @@ namespace PelvaTix
             if (ppWaveTravelR2 > 9) { ppWaveTravelR2 = 9; }
             if (ppWaveTravelL2 < 0) { ppWaveTravelL2 = 0; }
 
-            if (mzkz == 3)
+            if (stringNumber == 3)
             {
                 ppWaveTravelR3++;
                 ppWaveTravelL3--;
@@ -729,7 +728,7 @@ namespace PelvaTix
             if (ppWaveTravelR3 > 9) { ppWaveTravelR3 = 9; }
             if (ppWaveTravelL3 < 0) { ppWaveTravelL3 = 0; }
 
-            if (mzkz == 4)
+            if (stringNumber == 4)
             {
                 ppWaveTravelR4++;
                 ppWaveTravelL4--;
@@ -737,7 +736,7 @@ namespace PelvaTix
             if (ppWaveTravelR4 > 9) { ppWaveTravelR4 = 9; }
             if (ppWaveTravelL4 < 0) { ppWaveTravelL4 = 0; }
 
-            if (mzkz == 5)
+            if (stringNumber == 5)
             {
                 ppWaveTravelR5++;
                 ppWaveTravelL5--;
@@ -745,7 +744,7 @@ namespace PelvaTix
             if (ppWaveTravelR5 > 9) { ppWaveTravelR5 = 9; }
             if (ppWaveTravelL5 < 0) { ppWaveTravelL5 = 0; }
 
-            if (mzkz == 6)
+            if (stringNumber == 6)
             {
                 ppWaveTravelR6++;
                 ppWaveTravelL6--;
@@ -753,7 +752,7 @@ namespace PelvaTix
             if (ppWaveTravelR6 > 9) { ppWaveTravelR6 = 9; }
             if (ppWaveTravelL6 < 0) { ppWaveTravelL6 = 0; }
 
-            if (mzkz == 7)
+            if (stringNumber == 7)
             {
                 ppWaveTravelR7++;
                 ppWaveTravelL7--;
@@ -761,7 +760,7 @@ namespace PelvaTix
             if (ppWaveTravelR7 > 9) { ppWaveTravelR7 = 9; }
             if (ppWaveTravelL7 < 0) { ppWaveTravelL7 = 0; }
 
-            if (mzkz == 8)
+            if (stringNumber == 8)
             {
                 ppWaveTravelR8++;
                 ppWaveTravelL8--;
@@ -769,42 +768,42 @@ namespace PelvaTix
             if (ppWaveTravelR8 > 9) { ppWaveTravelR8 = 9; }
             if (ppWaveTravelL8 < 0) { ppWaveTravelL8 = 0; }
 
-            // Settling is judged on one guide at a time. For mzkz 2, 4 and 8, the first guide that
-            // settles releases every string sharing that zone pair.
+            // Settling is judged on one guide at a time. For stringNumber 2, 4 and 8, the first guide
+            // that settles releases every string sharing that zone pair.
             if (netY < 200)
             {
-                if (mzkz == 1)
+                if (stringNumber == 1)
                 {
                     isWave = false;
                 }
-                else if (mzkz == 2)
+                else if (stringNumber == 2)
                 {
                     isWave2 = false;
                     isWave2b = false;
                 }
-                else if (mzkz == 3)
+                else if (stringNumber == 3)
                 {
                     isWave3 = false;
                 }
-                else if (mzkz == 4)
+                else if (stringNumber == 4)
                 {
                     isWave4 = false;
                     isWave4b = false;
                     isWave4c = false;
                 }
-                else if (mzkz == 5)
+                else if (stringNumber == 5)
                 {
                     isWave5 = false;
                 }
-                else if (mzkz == 6)
+                else if (stringNumber == 6)
                 {
                     isWave6 = false;
                 }
-                else if (mzkz == 7)
+                else if (stringNumber == 7)
                 {
                     isWave7 = false;
                 }
-                else if (mzkz == 8)
+                else if (stringNumber == 8)
                 {
                     isWave8 = false;
                     isWave8b = false;
@@ -843,10 +842,10 @@ namespace PelvaTix
                 AudioSprite audioFileSprite = (AudioSprite)mySprite.Stage.FindSprite("StringsKinectAudio" + i);
                 if (audioFileSprite != null && audioFileSprite.kinectZone >= 0 && !audioFileSprite.hasPlayed)
                 {
-                    KinectManager.KinectZone zoneKinect1 = this.Sprite.Stage.kinectManager.kinectZones[audioFileSprite.kinectZone];
+                    KinectManager.KinectZone kinectZone = this.Sprite.Stage.kinectManager.kinectZones[audioFileSprite.kinectZone];
                     // The test is TimeTick == 5, not >= 5, so a clip is attempted once as a
                     // visitor's zone tick passes 5. hasPlayed keeps it from repeating.
-                    if (zoneKinect1.containsPlayer && zoneKinect1.TimeTick == 5)
+                    if (kinectZone.containsPlayer && kinectZone.TimeTick == 5)
                     {
                         audioFileSprite.Play();
                     }
@@ -914,7 +913,7 @@ namespace PelvaTix
 
             var secondaryGeometry = new PathGeometry(new[] { secondaryFigure });
             var secondaryGeometryPath1 = new Path { Data = secondaryGeometry };
-            string securePath = secondaryGeometryPath1.Data.ToString();
+            string pathData = secondaryGeometryPath1.Data.ToString();
                 geom1.Figures.Add(fig1);
                 path1.Data = geom1;
                 // Only this second assignment is what gets rendered. The geom1 assignment just
@@ -982,7 +981,7 @@ namespace PelvaTix
             var secondaryGeometry2 = new PathGeometry(new[] { secondaryFigure2 });
 
             var secondaryGeometryPath2 = new Path { Data = secondaryGeometry2 };
-            string securePath2 = secondaryGeometryPath2.Data.ToString();
+            string pathData2 = secondaryGeometryPath2.Data.ToString();
             geom2.Figures.Add(fig2);
             path2a.Data = geom2;
             path2a.Data = secondaryGeometry2;
@@ -1046,7 +1045,7 @@ namespace PelvaTix
             var secondaryGeometry2b = new PathGeometry(new[] { secondaryFigure2b });
 
             var secondaryGeometryPath2b = new Path { Data = secondaryGeometry2b };
-            string securePath2b = secondaryGeometryPath2b.Data.ToString();
+            string pathData2b = secondaryGeometryPath2b.Data.ToString();
             geom2b.Figures.Add(fig2b);
             path2bb.Data = geom2b;
             path2bb.Data = secondaryGeometry2b;
@@ -1146,7 +1145,7 @@ namespace PelvaTix
 
             var secondaryGeometry3 = new PathGeometry(new[] { secondaryFigure3 });
             var secondaryGeometryPath1a = new Path { Data = secondaryGeometry3 };
-            string securePath3 = secondaryGeometryPath1a.Data.ToString();
+            string pathData3 = secondaryGeometryPath1a.Data.ToString();
                 geom3.Figures.Add(fig3);
                 path3a.Data = geom3;
                 path3a.Data = secondaryGeometry3;
@@ -1215,7 +1214,7 @@ namespace PelvaTix
 
             var secondaryGeometry4 = new PathGeometry(new[] { secondaryFigure4 });
             var secondaryGeometryPath1b = new Path { Data = secondaryGeometry4 };
-            string securePath4 = secondaryGeometryPath1b.Data.ToString();
+            string pathData4 = secondaryGeometryPath1b.Data.ToString();
                 geom4.Figures.Add(fig4);
                 path4a.Data = geom4;
                 path4a.Data = secondaryGeometry4;
@@ -1284,7 +1283,7 @@ namespace PelvaTix
             var secondaryGeometry4b = new PathGeometry(new[] { secondaryFigure4b });
 
             var secondaryGeometryPath4b = new Path { Data = secondaryGeometry4b };
-            string securePath4b = secondaryGeometryPath4b.Data.ToString();
+            string pathData4b = secondaryGeometryPath4b.Data.ToString();
             geom4b.Figures.Add(fig4b);
             path4ba.Data = geom4b;
             path4ba.Data = secondaryGeometry4b;
@@ -1353,7 +1352,7 @@ namespace PelvaTix
             var secondaryGeometry4c = new PathGeometry(new[] { secondaryFigure4c });
 
             var secondaryGeometryPath4c = new Path { Data = secondaryGeometry4c };
-            string securePath4c = secondaryGeometryPath4c.Data.ToString();
+            string pathData4c = secondaryGeometryPath4c.Data.ToString();
             geom4c.Figures.Add(fig4c);
             path4ca.Data = geom4c;
             path4ca.Data = secondaryGeometry4c;
@@ -1460,7 +1459,7 @@ namespace PelvaTix
 
             var secondaryGeometry5 = new PathGeometry(new[] { secondaryFigure5 });
             var secondaryGeometryPath1c = new Path { Data = secondaryGeometry5 };
-            string securePath5 = secondaryGeometryPath1c.Data.ToString();
+            string pathData5 = secondaryGeometryPath1c.Data.ToString();
                 geom5.Figures.Add(fig5);
                 path5a.Data = geom5;
                 path5a.Data = secondaryGeometry5;
@@ -1529,7 +1528,7 @@ namespace PelvaTix
             var secondaryGeometry6 = new PathGeometry(new[] { secondaryFigure6 });
 
             var secondaryGeometryPath6 = new Path { Data = secondaryGeometry6 };
-            string securePath6 = secondaryGeometryPath6.Data.ToString();
+            string pathData6 = secondaryGeometryPath6.Data.ToString();
             geom6.Figures.Add(fig6);
             path6a.Data = geom6;
             path6a.Data = secondaryGeometry6;
@@ -1598,7 +1597,7 @@ namespace PelvaTix
 
             var secondaryGeometry7 = new PathGeometry(new[] { secondaryFigure7 });
             var secondaryGeometryPath1d = new Path { Data = secondaryGeometry7 };
-            string securePath7 = secondaryGeometryPath1d.Data.ToString();
+            string pathData7 = secondaryGeometryPath1d.Data.ToString();
                 geom7.Figures.Add(fig7);
                 path7a.Data = geom7;
                 path7a.Data = secondaryGeometry7;
@@ -1667,7 +1666,7 @@ namespace PelvaTix
             var secondaryGeometry8 = new PathGeometry(new[] { secondaryFigure8 });
 
             var secondaryGeometryPath8 = new Path { Data = secondaryGeometry8 };
-            string securePath8 = secondaryGeometryPath8.Data.ToString();
+            string pathData8 = secondaryGeometryPath8.Data.ToString();
             geom8.Figures.Add(fig8);
             path8a.Data = geom8;
             path8a.Data = secondaryGeometry8;
@@ -1736,7 +1735,7 @@ namespace PelvaTix
             var secondaryGeometry8b = new PathGeometry(new[] { secondaryFigure8b });
 
             var secondaryGeometryPath8b = new Path { Data = secondaryGeometry8b };
-            string securePath8b = secondaryGeometryPath8b.Data.ToString();
+            string pathData8b = secondaryGeometryPath8b.Data.ToString();
             geom8b.Figures.Add(fig8b);
             path8ba.Data = geom8b;
             path8ba.Data = secondaryGeometry8b;
@@ -1850,65 +1849,65 @@ namespace PelvaTix
                     ppGuideAz8b[i] = tempGuideA8b[i];
                 }
 
-                Int32 klass;
-                klass = currentGuide;
+                Int32 previousGuide;
+                previousGuide = currentGuide;
                 currentGuide = nextGuide;
-                nextGuide = klass;
+                nextGuide = previousGuide;
 
-                Int32 klass2;
-                klass2 = currentGuide2;
+                Int32 previousGuide2;
+                previousGuide2 = currentGuide2;
                 currentGuide2 = nextGuide2;
-                nextGuide2 = klass2;
+                nextGuide2 = previousGuide2;
 
-                Int32 klass3;
-                klass3 = currentGuide3;
+                Int32 previousGuide3;
+                previousGuide3 = currentGuide3;
                 currentGuide3 = nextGuide3;
-                nextGuide3 = klass3;
+                nextGuide3 = previousGuide3;
 
-                Int32 klass4;
-                klass4 = currentGuide4;
+                Int32 previousGuide4;
+                previousGuide4 = currentGuide4;
                 currentGuide4 = nextGuide4;
-                nextGuide4 = klass4;
+                nextGuide4 = previousGuide4;
 
-                Int32 klass4b;
-                klass4b = currentGuide4b;
+                Int32 previousGuide4b;
+                previousGuide4b = currentGuide4b;
                 currentGuide4b = nextGuide4b;
-                nextGuide4b = klass4b;
+                nextGuide4b = previousGuide4b;
 
-                Int32 klass2b;
-                klass2b = currentGuide2b;
+                Int32 previousGuide2b;
+                previousGuide2b = currentGuide2b;
                 currentGuide2b = nextGuide2b;
-                nextGuide2b = klass2b;
+                nextGuide2b = previousGuide2b;
 
-                Int32 klass4c;
-                klass4c = currentGuide4c;
+                Int32 previousGuide4c;
+                previousGuide4c = currentGuide4c;
                 currentGuide4c = nextGuide4c;
-                nextGuide4c = klass4c;
+                nextGuide4c = previousGuide4c;
 
-                Int32 klass5;
-                klass5 = currentGuide5;
+                Int32 previousGuide5;
+                previousGuide5 = currentGuide5;
                 currentGuide5 = nextGuide5;
-                nextGuide5 = klass5;
+                nextGuide5 = previousGuide5;
 
-                Int32 klass6;
-                klass6 = currentGuide6;
+                Int32 previousGuide6;
+                previousGuide6 = currentGuide6;
                 currentGuide6 = nextGuide6;
-                nextGuide6 = klass6;
+                nextGuide6 = previousGuide6;
 
-                Int32 klass7;
-                klass7 = currentGuide7;
+                Int32 previousGuide7;
+                previousGuide7 = currentGuide7;
                 currentGuide7 = nextGuide7;
-                nextGuide7 = klass7;
+                nextGuide7 = previousGuide7;
 
-                Int32 klass8;
-                klass8 = currentGuide8;
+                Int32 previousGuide8;
+                previousGuide8 = currentGuide8;
                 currentGuide8 = nextGuide8;
-                nextGuide8 = klass8;
+                nextGuide8 = previousGuide8;
 
-                Int32 klass8b;
-                klass8b = currentGuide8b;
+                Int32 previousGuide8b;
+                previousGuide8b = currentGuide8b;
                 currentGuide8b = nextGuide8b;
-                nextGuide8b = klass8b;
+                nextGuide8b = previousGuide8b;
 
                 // Restarts the tween at 0 so the next cycle eases from the old target to the new
                 // rebound.
@@ -1933,75 +1932,75 @@ namespace PelvaTix
                         // string 1, 3 and 4 to string 2, and so on up to 15 and 16 for string 8.
                         // Zone 0 maps to 0 and triggers nothing. Ceiling does nothing after the
                         // integer division.
-                        Double xyz = (i + 1) / 2;
-                        xyz = Math.Ceiling(xyz);
-                        Int32 myZone1 = Convert.ToInt32(Math.Round(xyz, 0, MidpointRounding.ToEven));
+                        Double half = (i + 1) / 2;
+                        half = Math.Ceiling(half);
+                        Int32 stringNumber = Convert.ToInt32(Math.Round(half, 0, MidpointRounding.ToEven));
 
-                        if (!isWave && myZone1 == 1)
+                        if (!isWave && stringNumber == 1)
                         {
                             // Each string has its own force factor (3.5 to 6 × the zone tick), so
                             // strings sharing a zone pair strike with different heights. Example:
                             // a tick of 4 with factor 3.5 gives force 14, a 56 px lift at the
                             // struck knot.
-                            ppGuide2 = makeBTS(myZone1, myZone.TimeTick * 3.5, startY, ppGuide2);
+                            ppGuide2 = makeBTS(stringNumber, myZone.TimeTick * 3.5, startY, ppGuide2);
                             // The flag holds this strike until makeNextBTS reports the string has
                             // settled. Strikes from a second zone in the same pair are ignored
                             // until then.
                             isWave = true;
                         }
-                        if (!isWave2 && myZone1 == 2)
+                        if (!isWave2 && stringNumber == 2)
                         {
-                            ppGuideBz2 = makeBTS(myZone1, myZone.TimeTick * 4.5, startY, ppGuideBz2);
+                            ppGuideBz2 = makeBTS(stringNumber, myZone.TimeTick * 4.5, startY, ppGuideBz2);
                             isWave2 = true;
                         }
-                        if (!isWave2b && myZone1 == 2)
+                        if (!isWave2b && stringNumber == 2)
                         {
-                            ppGuideBz2b = makeBTS(myZone1, myZone.TimeTick * 5.5, startY, ppGuideBz2b);
+                            ppGuideBz2b = makeBTS(stringNumber, myZone.TimeTick * 5.5, startY, ppGuideBz2b);
                             isWave2b = true;
                         }
-                        if (!isWave3 && myZone1 == 3)
+                        if (!isWave3 && stringNumber == 3)
                         {
-                            ppGuideBz3 = makeBTS(myZone1, myZone.TimeTick * 6, startY, ppGuideBz3);
+                            ppGuideBz3 = makeBTS(stringNumber, myZone.TimeTick * 6, startY, ppGuideBz3);
                             isWave3 = true;
                         }
-                        if (!isWave4 && myZone1 == 4)
+                        if (!isWave4 && stringNumber == 4)
                         {
-                            ppGuideBz4 = makeBTS(myZone1, myZone.TimeTick * 4.5, startY, ppGuideBz4);
+                            ppGuideBz4 = makeBTS(stringNumber, myZone.TimeTick * 4.5, startY, ppGuideBz4);
                             isWave4 = true;
                         }
-                        if (!isWave4b && myZone1 == 4)
+                        if (!isWave4b && stringNumber == 4)
                         {
-                            ppGuideBz4b = makeBTS(myZone1, myZone.TimeTick * 3.5, startY, ppGuideBz4b);
+                            ppGuideBz4b = makeBTS(stringNumber, myZone.TimeTick * 3.5, startY, ppGuideBz4b);
                             isWave4b = true;
                         }
-                        if (!isWave4c && myZone1 == 4)
+                        if (!isWave4c && stringNumber == 4)
                         {
-                            ppGuideBz4c = makeBTS(myZone1, myZone.TimeTick * 6, startY, ppGuideBz4c);
+                            ppGuideBz4c = makeBTS(stringNumber, myZone.TimeTick * 6, startY, ppGuideBz4c);
                             isWave4c = true;
                         }
-                        if (!isWave5 && myZone1 == 5)
+                        if (!isWave5 && stringNumber == 5)
                         {
-                            ppGuideBz5 = makeBTS(myZone1, myZone.TimeTick * 4, startY, ppGuideBz5);
+                            ppGuideBz5 = makeBTS(stringNumber, myZone.TimeTick * 4, startY, ppGuideBz5);
                             isWave5 = true;
                         }
-                        if (!isWave6 && myZone1 == 6)
+                        if (!isWave6 && stringNumber == 6)
                         {
-                            ppGuideBz6 = makeBTS(myZone1, myZone.TimeTick * 5.5, startY, ppGuideBz6);
+                            ppGuideBz6 = makeBTS(stringNumber, myZone.TimeTick * 5.5, startY, ppGuideBz6);
                             isWave6 = true;
                         }
-                        if (!isWave7 && myZone1 == 7)
+                        if (!isWave7 && stringNumber == 7)
                         {
-                            ppGuideBz7 = makeBTS(myZone1, myZone.TimeTick * 4, startY, ppGuideBz7);
+                            ppGuideBz7 = makeBTS(stringNumber, myZone.TimeTick * 4, startY, ppGuideBz7);
                             isWave7 = true;
                         }
-                        if (!isWave8 && myZone1 == 8)
+                        if (!isWave8 && stringNumber == 8)
                         {
-                            ppGuideBz8 = makeBTS(myZone1, myZone.TimeTick * 6, startY, ppGuideBz8);
+                            ppGuideBz8 = makeBTS(stringNumber, myZone.TimeTick * 6, startY, ppGuideBz8);
                             isWave8 = true;
                         }
-                        if (!isWave8b && myZone1 == 8)
+                        if (!isWave8b && stringNumber == 8)
                         {
-                            ppGuideBz8b = makeBTS(myZone1, myZone.TimeTick * 3.5, startY, ppGuideBz8b);
+                            ppGuideBz8b = makeBTS(stringNumber, myZone.TimeTick * 3.5, startY, ppGuideBz8b);
                             isWave8b = true;
                         }
                     }
@@ -2183,7 +2182,7 @@ namespace PelvaTix
             var x = new double[n]; // Solution vector 
             var tmp = new double[n]; // Temp workspace
 
-            var b = (double)2.0;
+            var b = 2.0;
             x[0] = rhs[0] / b;
             for (var i = 1; i < n; i++) // Decomposition and forward substitution. 
             {
