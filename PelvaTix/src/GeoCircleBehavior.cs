@@ -41,8 +41,8 @@ namespace PelvaTix
             foreach (var geo in XGeoLocations)
             {
                 GeoCircle GC = new GeoCircle();
-                GC.left = double.Parse(geo.Attribute("x").Value.ToString());
-                GC.top = double.Parse(geo.Attribute("y").Value.ToString());
+                GC.left = double.Parse(geo.Attribute("x").Value);
+                GC.top = double.Parse(geo.Attribute("y").Value);
                 this.GeoCircles.Add(GC);
             }
         }
@@ -59,21 +59,21 @@ namespace PelvaTix
         {
             PathSprite ps = (PathSprite)this.Sprite;
 
-            int startCil = 0;
+            int startIndex = 0;
             // Finds the first dot that has not been drawn yet. When every dot is already drawn,
-            // startCil stays 0.
+            // startIndex stays 0.
             for (int i = 0; i < GeoCircles.Count; i++)
             {
                 if (this.GeoCircles[i].path == null)
                 {
-                    startCil = i;
+                    startIndex = i;
                     break;
                 }
             }
 
-            // Draws or redraws at most five dots per update, starting at startCil. Any dot in that
+            // Draws or redraws at most five dots per update, starting at startIndex. Any dot in that
             // window that is already drawn is removed and created again.
-            for (int i = startCil; i < startCil + 5; i++)
+            for (int i = startIndex; i < startIndex + 5; i++)
             {
                 if (i > this.GeoCircles.Count - 1)
                     break;
@@ -81,14 +81,14 @@ namespace PelvaTix
                 GeoCircle GC = this.GeoCircles[i];
                 if (GC.path != null)
                 {
-                    ((Canvas)ps.Parent.CanvasElement).Children.Remove(GC.path);
+                    ps.Parent.CanvasElement.Children.Remove(GC.path);
                     GC.path = null;
                 }
 
                 GC.path = new System.Windows.Shapes.Path();
-                ((Canvas)ps.Parent.CanvasElement).Children.Add(GC.path);
+                ps.Parent.CanvasElement.Children.Add(GC.path);
                 // This sets the z-index of the parent canvas itself, not of the new path.
-                System.Windows.Controls.Panel.SetZIndex(((Canvas)ps.Parent.CanvasElement), 20);
+                System.Windows.Controls.Panel.SetZIndex(ps.Parent.CanvasElement, 20);
 
                 // Each dot is a circle of radius 4 centred on the x and y given in the file.
                 EllipseGeometry el_geo = new EllipseGeometry(new System.Windows.Point(GC.left, GC.top), 4, 4);
@@ -151,7 +151,7 @@ namespace PelvaTix
             {
                 if (GC.path != null)
                 {
-                    ((Canvas)this.Sprite.Parent.CanvasElement).Children.Remove(GC.path);
+                    this.Sprite.Parent.CanvasElement.Children.Remove(GC.path);
                     GC.path = null;
                 }
             }

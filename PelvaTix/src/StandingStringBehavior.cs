@@ -70,7 +70,7 @@ namespace PelvaTix
 			if (path == null)               // Create if not already created
 			{
 				path = new Path();
-                ((Canvas)s.Parent.CanvasElement).Children.Add(path);
+                s.Parent.CanvasElement.Children.Add(path);
 			}
 						    					 			
 			Path r = path;

@@ -63,21 +63,21 @@ namespace PelvaTix
         public override void UpdateSprite()
         {
             //get the timeTick of the current sprite and parent canvas of the Sprite
-            PathSprite path = (PathSprite)this.Sprite;
+            PathSprite pathSprite = (PathSprite)this.Sprite;
 
             if (this.path == null)
             {
                 this.path = new System.Windows.Shapes.Path();     //path is parent class 
-                ((System.Windows.Controls.Canvas)(path.Parent.CanvasElement)).Children.Add(this.path);
+                pathSprite.Parent.CanvasElement.Children.Add(this.path);
             }
 
             //Take theObjects current color, stroke and any other properties
             this.path.Opacity = .5;
 
-            if (path.CurrentStyle != null)
+            if (pathSprite.CurrentStyle != null)
             {
-                this.path.Stroke = new SolidColorBrush(path.CurrentStyle.Color);
-                this.path.StrokeThickness = (double)path.CurrentStyle.Stroke;
+                this.path.Stroke = new SolidColorBrush(pathSprite.CurrentStyle.Color);
+                this.path.StrokeThickness = pathSprite.CurrentStyle.Stroke;
             }
 
 
@@ -90,7 +90,7 @@ namespace PelvaTix
             double curY;
 
             //Calculate current X position of start of this wave
-            curX = (startX - frequency * 2) + (path.TimeTick * speed) - frequency * Math.Floor((path.TimeTick * speed) / frequency);
+            curX = (startX - frequency * 2) + (pathSprite.TimeTick * speed) - frequency * Math.Floor((pathSprite.TimeTick * speed) / frequency);
             curY = startY;
             points.Add(new System.Windows.Point(curX, curY));
 
@@ -98,22 +98,22 @@ namespace PelvaTix
             // periods so the scrolled start still covers the right edge.
             for (int i = 0; i < Math.Ceiling(length / frequency) + 2; i++)
             {
-                double inX = frequency / 4.0;
-                double inY = points[points.Count - 1].X + inX;
+                double quarterWave = frequency / 4.0;
+                double crestControlX = points[points.Count - 1].X + quarterWave;
                 double maxHeight = points[0].Y + height;
-                double maxWidth = points[points.Count - 1].X + frequency / 2.0;
-                double minWidth = points[0].Y + height;
+                double crestEndX = points[points.Count - 1].X + frequency / 2.0;
+                double crestEndY = points[0].Y + height;
 
-                points.Add(new System.Windows.Point(inY, maxHeight));
-                points.Add(new System.Windows.Point(maxWidth, minWidth));
+                points.Add(new System.Windows.Point(crestControlX, maxHeight));
+                points.Add(new System.Windows.Point(crestEndX, crestEndY));
 
-                double t = points[points.Count - 1].X + inX;
-                double n = startY;
-                double i_end = points[points.Count - 1].X + frequency / 2.0;
-                double d = startY;
+                double baseControlX = points[points.Count - 1].X + quarterWave;
+                double baseControlY = startY;
+                double baseEndX = points[points.Count - 1].X + frequency / 2.0;
+                double baseEndY = startY;
 
-                points.Add(new System.Windows.Point(t, n));
-                points.Add(new System.Windows.Point(i_end, d));
+                points.Add(new System.Windows.Point(baseControlX, baseControlY));
+                points.Add(new System.Windows.Point(baseEndX, baseEndY));
 
             }
 
