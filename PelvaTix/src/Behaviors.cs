@@ -77,7 +77,7 @@ namespace PelvaTix
 
                 rLine.startY = this.startY;
 
-                rLine.radius = ((double)(i + 1)) * spacing;
+                rLine.radius = (i + 1) * spacing;
 
                 RadialLines.Add(rLine);
             }
@@ -111,7 +111,7 @@ namespace PelvaTix
                 {
                     pathLine.path = new System.Windows.Shapes.Path();
 
-                    ((Canvas)pathSprite.Parent.CanvasElement).Children.Add(pathLine.path);
+                    pathSprite.Parent.CanvasElement.Children.Add(pathLine.path);
 
                     var ellipse = new EllipseGeometry(new Point(pathLine.startX, pathLine.startY), pathLine.radius, pathLine.radius);
                     if (pathSprite.CurrentStyle != null)
@@ -197,24 +197,24 @@ namespace PelvaTix
 
         double kinectTotal = 0;
 
-        double ttz1 = 0;
-        double ttz2 = 0;
-        double ttz3 = 0;
-        double ttz4 = 0;
-        double ttz5 = 0;
-        double ttz6 = 0;
-        double ttz7 = 0;
-        double ttz8 = 0;
-        double ttz9 = 0;
-        double ttz10 = 0;
-        double ttz11 = 0;
-        double ttz12 = 0;
-        double ttz13 = 0;
-        double ttz14 = 0;
-        double ttz15 = 0;
-        double ttz16 = 0;
-        double ttz17 = 0;
-        double ttz18 = 0;
+        double zoneTick1 = 0;
+        double zoneTick2 = 0;
+        double zoneTick3 = 0;
+        double zoneTick4 = 0;
+        double zoneTick5 = 0;
+        double zoneTick6 = 0;
+        double zoneTick7 = 0;
+        double zoneTick8 = 0;
+        double zoneTick9 = 0;
+        double zoneTick10 = 0;
+        double zoneTick11 = 0;
+        double zoneTick12 = 0;
+        double zoneTick13 = 0;
+        double zoneTick14 = 0;
+        double zoneTick15 = 0;
+        double zoneTick16 = 0;
+        double zoneTick17 = 0;
+        double zoneTick18 = 0;
 
         int currentGuide = 0;
 
@@ -317,16 +317,16 @@ namespace PelvaTix
 
             // The shader is attached to the shared canvas only once, when the canvas has no effect
             // yet.
-            if (((Canvas)pathSprite.Parent.CanvasElement).Effect == null)
+            if (pathSprite.Parent.CanvasElement.Effect == null)
             {
-                ((Canvas)pathSprite.Parent.CanvasElement).Effect = myEffect;
+                pathSprite.Parent.CanvasElement.Effect = myEffect;
             }
 
             if (ribbonVignetteImage == null)
             {
                 ribbonVignetteImage = new Image();
                 ribbonVignetteImage.Source = new BitmapImage(new Uri("Resources\\Images\\ribbon_vignette.png", UriKind.Relative));
-                ((Canvas)pathSprite.Parent.CanvasElement).Children.Add(ribbonVignetteImage);
+                pathSprite.Parent.CanvasElement.Children.Add(ribbonVignetteImage);
                 // ZIndex 20 keeps the vignette above the ribbon paths added to the same canvas.
                 Panel.SetZIndex(ribbonVignetteImage, 20);
             }
@@ -348,7 +348,7 @@ namespace PelvaTix
                 {
                     ribbonLine.path = new System.Windows.Shapes.Path();
 
-                    ((Canvas)pathSprite.Parent.CanvasElement).Children.Add(ribbonLine.path);
+                    pathSprite.Parent.CanvasElement.Children.Add(ribbonLine.path);
 
                 }
 
@@ -368,13 +368,13 @@ namespace PelvaTix
                 //cycle intro clips
                 for(int ap = 1;  ap < 18; ap++)
                 {
-                    var as1 = (AudioSprite)pathSprite.Stage.FindSprite("RibbonKinectAudio" + ap);
+                    var audioSprite = (AudioSprite)pathSprite.Stage.FindSprite("RibbonKinectAudio" + ap);
 
-                    if(as1 != null)
+                    if(audioSprite != null)
                     {
-                        if(as1.kinectZone >= 0 && !as1.hasPlayed)
+                        if(audioSprite.kinectZone >= 0 && !audioSprite.hasPlayed)
                         {
-                            var thisZone = pathSprite.Stage.kinectManager.kinectZones[as1.kinectZone];
+                            var thisZone = pathSprite.Stage.kinectManager.kinectZones[audioSprite.kinectZone];
 
                             if(thisZone.containsPlayer)
                             {
@@ -383,7 +383,7 @@ namespace PelvaTix
                                 // it from playing again.
                                 if(thisZone.TimeTick == 5)
                                 {
-                                    as1.Play();
+                                    audioSprite.Play();
                                 }
                             }
                         }
@@ -459,7 +459,7 @@ namespace PelvaTix
                     // so a zone at left 0 lands in slot 1 and one at left 1296 in slot 10; a
                     // result outside 1 to 18 matches no case and leaves every shader value
                     // unchanged.
-                    double kzDbl = ((thisKZ.left) / 2592 * 18) + 1;
+                    double kzDbl = ((thisKZ.left) / Stage.STAGE_WIDTH * 18) + 1;
                     int kz = Convert.ToInt32(Math.Round(kzDbl, 0, MidpointRounding.ToEven));
 
                     // Wrapping the zone tick back to 1 past 100 keeps the shader ramp between 0
@@ -473,62 +473,62 @@ namespace PelvaTix
 
                     switch (kz)
                     {
-                        case 1: ttz1 = thisKZ.TimeTick;
+                        case 1: zoneTick1 = thisKZ.TimeTick;
                             // Each colour channel peaks at 1 when the strongest of its zones
                             // reaches tick 50 and falls back to 0 at ticks 0 and 100, for example
                             // tick 25 gives 1 - |(25-50)/50| = 0.5.
-                            myEffect.kz1 = 1 - Math.Abs((Math.Max(Math.Max(ttz1, ttz2), ttz3) - 50) / 50);
+                            myEffect.kz1 = 1 - Math.Abs((Math.Max(Math.Max(zoneTick1, zoneTick2), zoneTick3) - 50) / 50);
                             break; //blue
-                        case 2: ttz2 = thisKZ.TimeTick;
-                            myEffect.kz1 = 1 - Math.Abs((Math.Max(Math.Max(ttz1, ttz2), ttz3) - 50) / 50);
+                        case 2: zoneTick2 = thisKZ.TimeTick;
+                            myEffect.kz1 = 1 - Math.Abs((Math.Max(Math.Max(zoneTick1, zoneTick2), zoneTick3) - 50) / 50);
                             break; //blue
-                        case 3: ttz3 = thisKZ.TimeTick;
-                            myEffect.kz1 = 1 - Math.Abs((Math.Max(Math.Max(ttz1, ttz2), ttz3) - 50) / 50);
+                        case 3: zoneTick3 = thisKZ.TimeTick;
+                            myEffect.kz1 = 1 - Math.Abs((Math.Max(Math.Max(zoneTick1, zoneTick2), zoneTick3) - 50) / 50);
                             break; //blue
-                        case 4: ttz4 = thisKZ.TimeTick;
-                            myEffect.kz2 = 1 - Math.Abs((Math.Max(ttz4, ttz5) - 50) / 50);
+                        case 4: zoneTick4 = thisKZ.TimeTick;
+                            myEffect.kz2 = 1 - Math.Abs((Math.Max(zoneTick4, zoneTick5) - 50) / 50);
                             break;//cyan
-                        case 5: ttz5 = thisKZ.TimeTick;
-                            myEffect.kz2 = 1 - Math.Abs((Math.Max(ttz4, ttz5) - 50) / 50);
+                        case 5: zoneTick5 = thisKZ.TimeTick;
+                            myEffect.kz2 = 1 - Math.Abs((Math.Max(zoneTick4, zoneTick5) - 50) / 50);
                             break;//cyan
-                        case 6: ttz6 = thisKZ.TimeTick;
-                            myEffect.kz3 = 1 - Math.Abs((Math.Max(ttz6, ttz7) - 50) / 50);
+                        case 6: zoneTick6 = thisKZ.TimeTick;
+                            myEffect.kz3 = 1 - Math.Abs((Math.Max(zoneTick6, zoneTick7) - 50) / 50);
                             break;//green
-                        case 7: ttz7 = thisKZ.TimeTick;
-                            myEffect.kz3 = 1 - Math.Abs((Math.Max(ttz6, ttz7) - 50) / 50);
+                        case 7: zoneTick7 = thisKZ.TimeTick;
+                            myEffect.kz3 = 1 - Math.Abs((Math.Max(zoneTick6, zoneTick7) - 50) / 50);
                             break;//green
-                        case 8: ttz8 = thisKZ.TimeTick;
-                            myEffect.kz4 = 1 - Math.Abs((Math.Max(ttz8, ttz9) - 50) / 50);
+                        case 8: zoneTick8 = thisKZ.TimeTick;
+                            myEffect.kz4 = 1 - Math.Abs((Math.Max(zoneTick8, zoneTick9) - 50) / 50);
                             break;//orange
-                        case 9: ttz9 = thisKZ.TimeTick;
-                            myEffect.kz4 = 1 - Math.Abs((Math.Max(ttz8, ttz9) - 50) / 50);
+                        case 9: zoneTick9 = thisKZ.TimeTick;
+                            myEffect.kz4 = 1 - Math.Abs((Math.Max(zoneTick8, zoneTick9) - 50) / 50);
                             break;//orange
-                        case 10: ttz10 = thisKZ.TimeTick;
-                            myEffect.kz5 = 1 - Math.Abs((Math.Max(ttz10, ttz11) - 50) / 50);
+                        case 10: zoneTick10 = thisKZ.TimeTick;
+                            myEffect.kz5 = 1 - Math.Abs((Math.Max(zoneTick10, zoneTick11) - 50) / 50);
                             break;//red
-                        case 11: ttz11 = thisKZ.TimeTick;
-                            myEffect.kz5 = 1 - Math.Abs((Math.Max(ttz10, ttz11) - 50) / 50);
+                        case 11: zoneTick11 = thisKZ.TimeTick;
+                            myEffect.kz5 = 1 - Math.Abs((Math.Max(zoneTick10, zoneTick11) - 50) / 50);
                             break;//red
-                        case 12: ttz12 = thisKZ.TimeTick;
-                            myEffect.kz6 = 1 - Math.Abs((Math.Max(ttz12, ttz13) - 50) / 50);
+                        case 12: zoneTick12 = thisKZ.TimeTick;
+                            myEffect.kz6 = 1 - Math.Abs((Math.Max(zoneTick12, zoneTick13) - 50) / 50);
                             break; //purple
-                        case 13: ttz13 = thisKZ.TimeTick;
-                            myEffect.kz6 = 1 - Math.Abs((Math.Max(ttz12, ttz13) - 50) / 50);
+                        case 13: zoneTick13 = thisKZ.TimeTick;
+                            myEffect.kz6 = 1 - Math.Abs((Math.Max(zoneTick12, zoneTick13) - 50) / 50);
                             break; //purple
-                        case 14: ttz14 = thisKZ.TimeTick;
-                            myEffect.kz7 = 1 - Math.Abs((Math.Max(ttz14, ttz15) - 50) / 50);
+                        case 14: zoneTick14 = thisKZ.TimeTick;
+                            myEffect.kz7 = 1 - Math.Abs((Math.Max(zoneTick14, zoneTick15) - 50) / 50);
                             break;//yellow
-                        case 15: ttz15 = thisKZ.TimeTick;
-                            myEffect.kz7 = 1 - Math.Abs((Math.Max(ttz14, ttz15) - 50) / 50);
+                        case 15: zoneTick15 = thisKZ.TimeTick;
+                            myEffect.kz7 = 1 - Math.Abs((Math.Max(zoneTick14, zoneTick15) - 50) / 50);
                             break;//yellow
-                        case 16: ttz16 = thisKZ.TimeTick;
-                            myEffect.kz8 = 1 - Math.Abs((Math.Max(Math.Max(ttz16, ttz17), ttz18) - 50) / 50);
+                        case 16: zoneTick16 = thisKZ.TimeTick;
+                            myEffect.kz8 = 1 - Math.Abs((Math.Max(Math.Max(zoneTick16, zoneTick17), zoneTick18) - 50) / 50);
                             break; //white
-                        case 17: ttz17 = thisKZ.TimeTick;
-                            myEffect.kz8 = 1 - Math.Abs((Math.Max(Math.Max(ttz16, ttz17), ttz18) - 50) / 50);
+                        case 17: zoneTick17 = thisKZ.TimeTick;
+                            myEffect.kz8 = 1 - Math.Abs((Math.Max(Math.Max(zoneTick16, zoneTick17), zoneTick18) - 50) / 50);
                             break; //white
-                        case 18: ttz18 = thisKZ.TimeTick;
-                            myEffect.kz8 = 1 - Math.Abs((Math.Max(Math.Max(ttz16, ttz17), ttz18) - 50) / 50);
+                        case 18: zoneTick18 = thisKZ.TimeTick;
+                            myEffect.kz8 = 1 - Math.Abs((Math.Max(Math.Max(zoneTick16, zoneTick17), zoneTick18) - 50) / 50);
                             break; //white
                     }
 

@@ -55,7 +55,7 @@ namespace PelvaTix
             {
                 Random ran = new Random();
                 myRY = ran.Next(100, 980);
-                startY = (double)myRY;
+                startY = myRY;
                 frequency = Double.Parse(args["WaveFrequency"]);
                 // A wave needs a width; with 0 the drawing loop would never end.
                 if (frequency == 0)
@@ -74,13 +74,13 @@ namespace PelvaTix
 
         public override void UpdateSprite()
         {
-            PathSprite userS = (PathSprite)Sprite;
+            PathSprite pathSprite = (PathSprite)Sprite;
             try
             {
                 if (path == null)
                 {
                     path = new Path();
-                    ((Canvas)userS.Parent.CanvasElement).Children.Add(path);
+                    pathSprite.Parent.CanvasElement.Children.Add(path);
                     path.Opacity = 0;
                 }
                 Path path1 = path;
@@ -89,7 +89,7 @@ namespace PelvaTix
                 {
 
                     pathW2 = new Path();
-                    ((Canvas)userS.Parent.CanvasElement).Children.Add(pathW2);
+                    pathSprite.Parent.CanvasElement.Children.Add(pathW2);
                     pathW2.Opacity = 0;
                 }
                 Path path2 = pathW2;
@@ -98,7 +98,7 @@ namespace PelvaTix
                 {
 
                     pathR = new Path();
-                    ((Canvas)userS.Parent.CanvasElement).Children.Add(pathR);
+                    pathSprite.Parent.CanvasElement.Children.Add(pathR);
                     pathR.Opacity = 0;
                 }
                 Path path3 = pathR;
@@ -145,8 +145,8 @@ namespace PelvaTix
                     // The upper bound is exclusive, so rr is 1 to 4. The wrap to 1 below only
                     // matters after the increment.
                     double rr = r.Next(1, 5);
-                    AudioSprite ss = (AudioSprite)userS.Stage.FindSprite("StringsMouseAudio" + rr);
-                    if (ss != null && ss.hasPlayed == false)
+                    AudioSprite audioSprite = (AudioSprite)pathSprite.Stage.FindSprite("StringsMouseAudio" + rr);
+                    if (audioSprite != null && audioSprite.hasPlayed == false)
                     {
                         // This avoids repeating the previous sound. Example: curSound 3, rr 3
                         // gives sound 4.
@@ -156,13 +156,13 @@ namespace PelvaTix
                             if (rr > 5)
                                 rr = 1;
 
-                            ss = (AudioSprite)userS.Stage.FindSprite("StringsMouseAudio" + rr);
-                            ss.Play();
+                            audioSprite = (AudioSprite)pathSprite.Stage.FindSprite("StringsMouseAudio" + rr);
+                            audioSprite.Play();
                             curSound = rr;
                         }
                         else
                         {
-                            ss.Play();
+                            audioSprite.Play();
                             curSound = rr;
                         }
                     }
@@ -171,16 +171,16 @@ namespace PelvaTix
                     myRY = rrr.Next(100, 900);
                     // Heights follow the sound number. rr 1 to 5 gives a startY of 150 to 750, and
                     // the third string starts at the same height.
-                    startY = (double)rr * 150;
+                    startY = rr * 150;
 
                     Random rr3 = new Random();
                     rr3.Next(100, 900);
-                    startYW2 = (double)rr * 150;
+                    startYW2 = rr * 150;
 
                     opacityDir = 1;
 
                     Random rr2 = new Random();
-                    double rrr2 = (double)rr2.Next(5, 7);
+                    double rrr2 = rr2.Next(5, 7);
                     // The upper bound is exclusive, so speed is 5 or 6, and speed2 starts equal to
                     // speed.
                     speed = rrr2;
@@ -191,50 +191,46 @@ namespace PelvaTix
                     Random l = new Random();
                     // A range with equal bounds always returns that bound, so both lengths are
                     // 300.
-                    double ll = (double)l.Next(300, 300);
+                    double ll = l.Next(300, 300);
                     length = ll;
 
                     Random l2 = new Random();
-                    double ll2 = (double)l2.Next(300, 300);
-                    lengthW2 = ll2;
+                    lengthW2 = l2.Next(300, 300);
 
                     Random rrx = new Random();
                     // myRX is -500 to 499 and then shifted left by the length of 300, giving -800
                     // to 199.
-                    myRX = (double)rrx.Next(-500, 500);
+                    myRX = rrx.Next(-500, 500);
                     myRX -= ll;
                     // The current tick times the speed is subtracted here because drawing adds it
                     // back. This makes the string start exactly at myRX on this tick and travel
                     // right from there.
-                    startX = myRX - ((double)userS.TimeTick * speed);
-                    startXW2 = myRX - ((double)userS.TimeTick * speed2);
+                    startX = myRX - (pathSprite.TimeTick * speed);
+                    startXW2 = myRX - (pathSprite.TimeTick * speed2);
 
                     Random h = new Random();
-                    double hd = (double)h.Next(15, 60);
-                    height = hd;
+                    height = h.Next(15, 60);
 
                     Random h2 = new Random();
-                    double hhd2 = (double)h2.Next(60, 150);
-                    heightW2 = hhd2;
+                    heightW2 = h2.Next(60, 150);
 
                     Random f = new Random();
-                    double ff = (double)f.Next(300, 700);
-                    frequency = ff;
+                    frequency = f.Next(300, 700);
 
                     Random rrd = new Random();
                     // These offsets apply to pathR and pathW2. The vertical ones push their crests
                     // and troughs apart, and the horizontal ones place pathR 220 px ahead of the
                     // main string and pathW2 1000 px behind it.
-                    myRRD = (double)rrd.Next(-60, 60);
+                    myRRD = rrd.Next(-60, 60);
 
                     Random rrxd = new Random();
-                    myRRXD = (double)rrxd.Next(220, 220);
+                    myRRXD = rrxd.Next(220, 220);
 
                     Random rw2d = new Random();
-                    myRW2D = (double)rw2d.Next(-120, 120);
+                    myRW2D = rw2d.Next(-120, 120);
 
                     Random rw2xd = new Random();
-                    myRW2XD = (double)rw2xd.Next(1000, 1000);
+                    myRW2XD = rw2xd.Next(1000, 1000);
                 }
                 LinearGradientBrush lgb = new LinearGradientBrush();
                 lgb.StartPoint = new Point(1, 0);
@@ -261,10 +257,10 @@ namespace PelvaTix
                 
                 // path1 takes its thickness from the sprite style and is left unstroked when no
                 // style is set. The other two are always 4 px.
-                if (userS.CurrentStyle != null)
+                if (pathSprite.CurrentStyle != null)
                 {
                     path1.Stroke = lgb;
-                    path1.StrokeThickness = userS.CurrentStyle.Stroke;
+                    path1.StrokeThickness = pathSprite.CurrentStyle.Stroke;
                 }
                 path3.Stroke = lgb2;
                 path3.StrokeThickness = 4;
@@ -273,7 +269,7 @@ namespace PelvaTix
                 path2.StrokeThickness = 4;
 
                 List<Point> points = new List<Point>();
-                double x = startX  + ((double)userS.TimeTick * speed);
+                double x = startX  + (pathSprite.TimeTick * speed);
                 double y = startY;
 
                 points.Add(new Point(x, y));
@@ -311,9 +307,9 @@ namespace PelvaTix
                 for (int j = 1; j < points.Count - 1; j += 2) //Beziers require 3 points
                 {
                     Point cntrl1 = new Point((int)(points[j - 1].X-(points[j].X - points[j +1].X)),
-                       (double)(int)(points[j - 1].Y - (points[j].Y - points[j +1].Y)));
-                    Point cntrl2 = new Point((int)(points[j].X), (double)(int)(points[j].Y));
-                    Point anchor = new Point((int)(points[j + 1].X), (double)(int)(points[j + 1].Y));
+                       (int)(points[j - 1].Y - (points[j].Y - points[j +1].Y)));
+                    Point cntrl2 = new Point((int)(points[j].X), (int)(points[j].Y));
+                    Point anchor = new Point((int)(points[j + 1].X), (int)(points[j + 1].Y));
                                       
                     BezierSegment mySegment = new BezierSegment(cntrl1, cntrl2, anchor, true);
                     pathFig.Segments.Add(mySegment);
@@ -325,7 +321,7 @@ namespace PelvaTix
                 List<Point> pointsR = new List<Point>();
                 // This is the same wave as path1, shifted myRRXD to the right. Its crests are
                 // offset by myRRD and its base by -myRRD, so its amplitude differs from path1.
-                double xR = startX + ((double)userS.TimeTick * speed) + myRRXD;
+                double xR = startX + (pathSprite.TimeTick * speed) + myRRXD;
                 double yR = startY;
 
                 pointsR.Add(new Point(xR, yR));
@@ -353,9 +349,9 @@ namespace PelvaTix
                 for (int io = 1; io < pointsR.Count - 1; io += 2) //Beziers require 3 points
                 {
                     Point cntrl1 = new Point((int)(pointsR[io - 1].X - (pointsR[io].X - pointsR[io + 1].X)),
-                       (double)(int)(pointsR[io - 1].Y - (pointsR[io].Y - pointsR[io + 1].Y)));
-                    Point cntrl2 = new Point((int)(pointsR[io].X), (double)(int)(pointsR[io].Y));
-                    Point anchor = new Point((int)(pointsR[io + 1].X), (double)(int)(pointsR[io + 1].Y));
+                       (int)(pointsR[io - 1].Y - (pointsR[io].Y - pointsR[io + 1].Y)));
+                    Point cntrl2 = new Point((int)(pointsR[io].X), (int)(pointsR[io].Y));
+                    Point anchor = new Point((int)(pointsR[io + 1].X), (int)(pointsR[io + 1].Y));
 
                     BezierSegment mySegment = new BezierSegment(cntrl1, cntrl2, anchor, true);
                     pathFigR.Segments.Add(mySegment);
@@ -369,7 +365,7 @@ namespace PelvaTix
                 List<Point> pointsW2 = new List<Point>();
                 // The third wave uses speed2 and its own height, length and start Y, and is placed
                 // myRW2XD behind the main string.
-                double xW2 = startX + ((double)userS.TimeTick * speed2) - myRW2XD;
+                double xW2 = startX + (pathSprite.TimeTick * speed2) - myRW2XD;
                 double yW2 = startYW2;
 
                 pointsW2.Add(new Point(xW2, yW2));
@@ -397,9 +393,9 @@ namespace PelvaTix
                 for (int pp = 1; pp < pointsW2.Count - 1; pp += 2) //Beziers require 3 points
                 {
                     Point cntrl1 = new Point((int)(pointsW2[pp - 1].X - (pointsW2[pp].X - pointsW2[pp + 1].X)),
-                       (double)(int)(pointsW2[pp - 1].Y - (pointsW2[pp].Y - pointsW2[pp + 1].Y)));
-                    Point cntrl2 = new Point((int)(pointsW2[pp].X), (double)(int)(pointsW2[pp].Y));
-                    Point anchor = new Point((int)(pointsW2[pp + 1].X), (double)(int)(pointsW2[pp + 1].Y));
+                       (int)(pointsW2[pp - 1].Y - (pointsW2[pp].Y - pointsW2[pp + 1].Y)));
+                    Point cntrl2 = new Point((int)(pointsW2[pp].X), (int)(pointsW2[pp].Y));
+                    Point anchor = new Point((int)(pointsW2[pp + 1].X), (int)(pointsW2[pp + 1].Y));
 
                     BezierSegment mySegment = new BezierSegment(cntrl1, cntrl2, anchor, true);
                     pathFigW2.Segments.Add(mySegment);
@@ -408,7 +404,7 @@ namespace PelvaTix
 
                 pathW2.Data = pathGeoW2; 
             }
-            catch (Exception szz)
+            catch (Exception e)
             {
 
             }
@@ -427,7 +423,7 @@ namespace PelvaTix
                 {
                     Random r = new Random();
                     myRY = r.Next(100, 980);
-                    startY = (double)myRY;
+                    startY = myRY;
                     frequency = Double.Parse(Arguments["WaveFrequency"]);
                     height = Double.Parse(Arguments["MaxHeight"]);
                     speed = Double.Parse(Arguments["TravelSpeed"]);
@@ -500,14 +496,14 @@ namespace PelvaTix
             // on.
             foreach (XElement b in list)
             {
-                GeoLines.Add(MakeGeoLine(Double.Parse(b.Attribute("x").Value.ToString()), 
-                    Double.Parse(b.Attribute("y").Value.ToString()), false));
-                GeoLines.Add(MakeGeoLine(Double.Parse(b.Attribute("x").Value.ToString()),
-                    Double.Parse(b.Attribute("y").Value.ToString()), true));
+                GeoLines.Add(MakeGeoLine(Double.Parse(b.Attribute("x").Value), 
+                    Double.Parse(b.Attribute("y").Value), false));
+                GeoLines.Add(MakeGeoLine(Double.Parse(b.Attribute("x").Value),
+                    Double.Parse(b.Attribute("y").Value), true));
 
                 GeoCircleBehavior.GeoCircle ic = new GeoCircleBehavior.GeoCircle();
-                ic.left = Double.Parse(b.Attribute("x").Value.ToString());
-                ic.top = Double.Parse(b.Attribute("y").Value.ToString());
+                ic.left = Double.Parse(b.Attribute("x").Value);
+                ic.top = Double.Parse(b.Attribute("y").Value);
 
                 GeoCircles.Add(ic);
                 GeoCircles.Add(ic);
@@ -516,7 +512,7 @@ namespace PelvaTix
 
         public override void UpdateSprite()
         {
-            PathSprite userS = (PathSprite)Sprite;
+            PathSprite pathSprite = (PathSprite)Sprite;
             // Circle paths are only built during the first tick. The first loop finds the first
             // circle without a path, and every circle from there on is rebuilt hidden at opacity
             // 0.
@@ -536,13 +532,13 @@ namespace PelvaTix
                     GeoCircleBehavior.GeoCircle gc = GeoCircles[i];
                     if (gc.path != null)
                     {
-                        ((Canvas)userS.Parent.CanvasElement).Children.Remove(gc.path);
+                        pathSprite.Parent.CanvasElement.Children.Remove(gc.path);
                         gc.path = null;
                     }
                     gc.path = new Path();
-                    ((Canvas)userS.Parent.CanvasElement).Children.Add(gc.path);
+                    pathSprite.Parent.CanvasElement.Children.Add(gc.path);
                     // This z-index is set on the canvas element itself, not on the circle path.
-                    Canvas.SetZIndex(((Canvas)userS.Parent.CanvasElement), 20);
+                    Canvas.SetZIndex(pathSprite.Parent.CanvasElement, 20);
 
                     EllipseGeometry circle = new EllipseGeometry(new Point(gc.left, gc.top), 12, 12);
                     LinearGradientBrush circleColor = new LinearGradientBrush();
@@ -576,7 +572,7 @@ namespace PelvaTix
                     if (gl.currentDirection == 0)
                     {
                         gl.gc.path.Opacity = 0;
-                        ((Canvas)userS.Parent.CanvasElement).Children.Remove(gl.path);
+                        pathSprite.Parent.CanvasElement.Children.Remove(gl.path);
                         gl.path = null;
                         gl.timeTick = 0;
                         ActiveLines.Remove(gl);
@@ -590,52 +586,52 @@ namespace PelvaTix
 
             if (ActiveLines.Count < 25)
             {
-                Random r = userS.Stage.random;
-                KinectManager.KinectZone iks = null;
-                for (int k = 0; k < userS.Stage.kinectManager.kinectZones.Count; k++)
+                Random r = pathSprite.Stage.random;
+                KinectManager.KinectZone kinectZone = null;
+                for (int k = 0; k < pathSprite.Stage.kinectManager.kinectZones.Count; k++)
                 {
-                    iks = userS.Stage.kinectManager.kinectZones[k];
-                    double dur = iks.duration;
+                    kinectZone = pathSprite.Stage.kinectManager.kinectZones[k];
+                    double dur = kinectZone.duration;
                     // The zone's timer wraps at 40 ticks. A tick of 0 counts as inactive in the
                     // checks below.
-                    if (iks.TimeTick >= 40.0)
+                    if (kinectZone.TimeTick >= 40.0)
                     {
-                        iks.TimeTick = 0.0;
+                        kinectZone.TimeTick = 0.0;
                     }
-                    double curTime = iks.TimeTick;
-                    double newWidth = iks.left + iks.width;
+                    double curTime = kinectZone.TimeTick;
+                    double newWidth = kinectZone.left + kinectZone.width;
 
                     // find geolines in zone
-                    List<GeoLine> glz = new List<GeoLine>();
-                    List<GeoCircleBehavior.GeoCircle> gcz = new List<GeoCircleBehavior.GeoCircle>();
+                    List<GeoLine> zoneLines = new List<GeoLine>();
+                    List<GeoCircleBehavior.GeoCircle> zoneCircles = new List<GeoCircleBehavior.GeoCircle>();
                     for (int i = 0; i < GeoLines.Count; i++)
                     {
                         GeoLine gl = GeoLines[i];
                         // Matching uses the location's original X even for reversed lines, so both
                         // lines of a pair fall in the same zones.
-                        if (gl.zoneX > iks.left && gl.zoneX < newWidth && iks.TimeTick > 0.0)
+                        if (gl.zoneX > kinectZone.left && gl.zoneX < newWidth && kinectZone.TimeTick > 0.0)
                         {
-                            glz.Add(gl);
+                            zoneLines.Add(gl);
                             gl.gc = GeoCircles[i];
                         }
                     }
 
-                    if (iks.TimeTick > 0.0 && glz.Count > 0)
+                    if (kinectZone.TimeTick > 0.0 && zoneLines.Count > 0)
                     {
                         // pick one at random
-                        int j = r.Next(0, glz.Count);
+                        int j = r.Next(0, zoneLines.Count);
                         // Only an idle line with no path is started. If the random pick is busy,
                         // no line starts in this zone this frame.
-                        if (glz[j].currentDirection == 0  && glz[j].path == null)
+                        if (zoneLines[j].currentDirection == 0  && zoneLines[j].path == null)
                         {
-                                GeoLine l = glz[j];
+                                GeoLine l = zoneLines[j];
                                 l.path = new Path();
                                 LinearGradientBrush lgb = new LinearGradientBrush();
                                 lgb.StartPoint = new Point(0, 1);
                                 lgb.EndPoint = new Point(1, 0);
                                 // The gradient is flipped for reversed lines, so the purple end
                                 // stays at the same geographic end.
-                                if (glz[j].reverse)
+                                if (zoneLines[j].reverse)
                                 {
                                     lgb.GradientStops.Add(new GradientStop(Color.FromArgb(255, 255, 255, 255), 1.0));
                                     lgb.GradientStops.Add(new GradientStop(Color.FromArgb(255, 182, 6, 255), 0));
@@ -648,8 +644,8 @@ namespace PelvaTix
 
                                 l.path.Stroke = lgb;
                                 l.path.StrokeThickness = 4;
-                                ((Canvas)userS.Parent.CanvasElement).Children.Add(l.path);
-                                Canvas.SetZIndex(((Canvas)userS.Parent.CanvasElement), 21);
+                                pathSprite.Parent.CanvasElement.Children.Add(l.path);
+                                Canvas.SetZIndex(pathSprite.Parent.CanvasElement, 21);
                             
                             l.currentDirection = 1;
                             l.timeTick = 0;
@@ -657,11 +653,11 @@ namespace PelvaTix
                             ActiveLines.Add(l);
 
                             // The upper bound is exclusive, so this picks sound 1 or 2.
-                            int ss = r.Next(1, 3);
-                            AudioSprite ss22 = (AudioSprite)userS.Stage.FindSprite("HomeKinectAudio" + ss);
-                            if (ss22 != null && ss22.hasPlayed == false)
+                            int soundNumber = r.Next(1, 3);
+                            AudioSprite audioSprite = (AudioSprite)pathSprite.Stage.FindSprite("HomeKinectAudio" + soundNumber);
+                            if (audioSprite != null && audioSprite.hasPlayed == false)
                             {
-                                ss22.Play();
+                                audioSprite.Play();
                             }
                         }
 
@@ -683,7 +679,7 @@ namespace PelvaTix
                         // many points. Example: 2100 points reveal 42 per unit. timeTick is 0 on
                         // the first frame, then 50, so with drawSpeed 50 the curve is fully
                         // revealed on the second frame.
-                        for (int i = 0; i < ((double)geo.timeTick) * (geo.pp.Count / 50) && i < geo.pp.Count; i++)
+                        for (int i = 0; i < geo.timeTick * (geo.pp.Count / 50) && i < geo.pp.Count; i++)
                         {
                             if (i > 0 && i < geo.pp.Count)
                             {
@@ -723,7 +719,7 @@ namespace PelvaTix
                         geo.currentDirection = 0;
                     }
                 }
-                catch (Exception r)
+                catch (Exception e)
                 {
 
                 }
