@@ -127,15 +127,15 @@ namespace PelvaTix
 				if (fs.path == null)                        // Create if not already created
 			    {
 				    fs.path = new Path();
-                    ((Canvas)s.Parent.CanvasElement).Children.Add(fs.path);
+                    s.Parent.CanvasElement.Children.Add(fs.path);
 			    }				
 									
-			    Path r2 = fs.path;
+			    Path path = fs.path;
 			    // Set style
 			    if (s.CurrentStyle != null)
 			    {
-            	    r2.Stroke = new SolidColorBrush(s.CurrentStyle.Color);
-            	    r2.StrokeThickness = s.CurrentStyle.Stroke;  							
+            	    path.Stroke = new SolidColorBrush(s.CurrentStyle.Color);
+            	    path.StrokeThickness = s.CurrentStyle.Stroke;  							
 			    }			    
 			    fs.UpdateLine();
 				List<Point> pathPoints = fs.pathPoints;
@@ -160,7 +160,7 @@ namespace PelvaTix
 				    }			                      
                 }
                	pg.Figures.Add(pf);
-		        r2.Data = pg;   				
+		        path.Data = pg;   				
 			}			
 	    }	
 
@@ -201,13 +201,13 @@ namespace PelvaTix
 			{				
 				Random r = new Random();
 				// Next needs maxHeight above 10, otherwise it throws.
-				double d = r.Next(10, (int)this.maxHeight);
+				double height = r.Next(10, (int)this.maxHeight);
 				
 				ForegroundStringWave fw = new ForegroundStringWave();
 				
 				fw.startX = this.startX;
 				fw.startY = this.startY;
-				fw.maxHeight = d;
+				fw.maxHeight = height;
 				fw.maxDepth = this.maxDepth;				
 				fw.waveFrequency = this.waveFrequency;
 				fw.cpDistance = this.cpDistance;				

@@ -211,7 +211,7 @@ namespace PelvaTix
         public override void UpdateSprite()
         {
             //get the timeTick of the current sprite and parent canvas of the Sprite
-            PathSprite path = (PathSprite)this.Sprite;
+            PathSprite pathSprite = (PathSprite)this.Sprite;
 
             // List.Remove inside an index loop skips the element that slides into slot i. A
             // skipped line is removed on a later frame.
@@ -223,7 +223,7 @@ namespace PelvaTix
                 // bottom edge.
                 if (line.curDirection == 0 && line.curY >= Stage.STAGE_HEIGHT)
                 {
-                    ((System.Windows.Controls.Canvas)(path.Parent.CanvasElement)).Children.Remove(line.path);
+                    pathSprite.Parent.CanvasElement.Children.Remove(line.path);
                     TickLines.Remove(line);
                 }
             }
@@ -235,7 +235,7 @@ namespace PelvaTix
 
                 if (line.curDirection == 0)
                 {
-                    ((System.Windows.Controls.Canvas)(path.Parent.CanvasElement)).Children.Remove(line.path);
+                    pathSprite.Parent.CanvasElement.Children.Remove(line.path);
                     SliceLines.Remove(line);
                 }
             }
@@ -289,10 +289,10 @@ namespace PelvaTix
             // hasPlayed is false.
             for (int i = 1; i < 18; i++)
             {
-                AudioSprite ticksKinectAudio = (AudioSprite)path.Stage.FindSprite("TicksKinectAudio" + i);
+                AudioSprite ticksKinectAudio = (AudioSprite)pathSprite.Stage.FindSprite("TicksKinectAudio" + i);
                 if (ticksKinectAudio != null && ticksKinectAudio.kinectZone >= 0 && !ticksKinectAudio.hasPlayed)
                 {
-                    KinectManager.KinectZone kz = path.Stage.kinectManager.kinectZones[ticksKinectAudio.kinectZone];
+                    KinectManager.KinectZone kz = pathSprite.Stage.kinectManager.kinectZones[ticksKinectAudio.kinectZone];
 
                     if (kz.containsPlayer && kz.TimeTick == 5)
                     {
@@ -302,13 +302,13 @@ namespace PelvaTix
             }
 
             //speed of animationn
-            if (path.TimeTick % 2 == 0)
+            if (pathSprite.TimeTick % 2 == 0)
             {
 
                 //Kinect lines
-                for (int z = 0; z < path.Stage.kinectManager.kinectZones.Count; z++)
+                for (int z = 0; z < pathSprite.Stage.kinectManager.kinectZones.Count; z++)
                 {
-                    KinectManager.KinectZone kinectZone = path.Stage.kinectManager.kinectZones[z];
+                    KinectManager.KinectZone kinectZone = pathSprite.Stage.kinectManager.kinectZones[z];
 
                     // The zone tick wraps at 300, so the stack is rebuilt from the start every 300
                     // zone ticks.
@@ -319,7 +319,7 @@ namespace PelvaTix
 
                     // 3 to 27 px in steps of 3. The same value sets both the gap between stacked
                     // lines and the extra lift of the stack.
-                    int randomLength = random.Next(1, 10) * 3;//cm;
+                    int randomStep = random.Next(1, 10) * 3;//cm;
 
                     double nextTickToAdd = AnimationUtilities.Tween(kinectZone.TimeTick, kinectZone.saveTick, 300, 50);
                     double nextTickToRemove = AnimationUtilities.Tween(kinectZone.TimeTick, kinectZoneTicks[z].Count, 300, 50);
@@ -331,13 +331,12 @@ namespace PelvaTix
                         if (kinectZone.saveTick < nextTickToAdd)
                         {
                             // Added a new TickLine
-                            int kzWidth = Stage.STAGE_WIDTH / path.Stage.kinectManager.kinectZones.Count;
+                            int kzWidth = Stage.STAGE_WIDTH / pathSprite.Stage.kinectManager.kinectZones.Count;
                             int kzX = z * kzWidth;
                             // With a 9 px step and 4 lines already stacked, the new line sits 36 +
                             // 90 = 126 px above the bottom. A line that would sit above the top
                             // edge (height <= 0) is not added.
-                            double startingHeight = Stage.STAGE_HEIGHT - (kinectZoneTicks[z].Count * randomLength) - (randomLength * 10);
-                            double endingHeight = startingHeight;
+                            double startingHeight = Stage.STAGE_HEIGHT - (kinectZoneTicks[z].Count * randomStep) - (randomStep * 10);
                             System.Windows.Media.Color color = getWeightedColor(z);
 
                             if (startingHeight > 0)
@@ -345,7 +344,7 @@ namespace PelvaTix
                                 // startY equals minY here, so makeTickLine keeps the computed
                                 // height and does not randomize it. The line is placed within 50
                                 // px of the zone's left edge.
-                                kinectZoneTicks[z].Add(makeTickLine(kzWidth - 50, kzWidth + 50, kzX - 50, kzX + 50, endingHeight, startingHeight, color));
+                                kinectZoneTicks[z].Add(makeTickLine(kzWidth - 50, kzWidth + 50, kzX - 50, kzX + 50, startingHeight, startingHeight, color));
                             }
                         }
                     }
@@ -356,7 +355,7 @@ namespace PelvaTix
                         // nextTickToRemove at or below 0.
                         TickLine oldTick = kinectZoneTicks[z][kinectZoneTicks[z].Count - 1];
                         //Removed old TickLine
-                        ((System.Windows.Controls.Canvas)(path.Parent.CanvasElement)).Children.Remove(oldTick.path);
+                        pathSprite.Parent.CanvasElement.Children.Remove(oldTick.path);
                         kinectZoneTicks[z].Remove(oldTick);
                     }
 
@@ -365,15 +364,14 @@ namespace PelvaTix
                         if (line.path == null)
                         {
                             line.path = new System.Windows.Shapes.Path();     //path is parent class
-                            ((System.Windows.Controls.Canvas)(path.Parent.CanvasElement)).Children.Add(line.path);
+                            pathSprite.Parent.CanvasElement.Children.Add(line.path);
                             line.path.Stroke = new SolidColorBrush(line.color);
-                            line.path.StrokeThickness = (double)path.CurrentStyle.Stroke;
+                            line.path.StrokeThickness = pathSprite.CurrentStyle.Stroke;
 
                             // The z-order is taken only when a style is present. The stroke line
                             // above already dereferences CurrentStyle without a check.
                             if (this.Sprite.CurrentStyle != null)
                             {
-                                int zindex = this.Sprite.CurrentStyle.ZIndex;
                                 Panel.SetZIndex(line.path, this.Sprite.CurrentStyle.ZIndex);
                             }
                         }
@@ -439,9 +437,9 @@ namespace PelvaTix
                 if (line.path == null)
                 {
                     line.path = new System.Windows.Shapes.Path();     //path is parent class
-                    ((System.Windows.Controls.Canvas)(path.Parent.CanvasElement)).Children.Add(line.path);
+                    pathSprite.Parent.CanvasElement.Children.Add(line.path);
                     line.path.Stroke = new SolidColorBrush(line.color);
-                    line.path.StrokeThickness = (double)path.CurrentStyle.Stroke;
+                    line.path.StrokeThickness = pathSprite.CurrentStyle.Stroke;
                     Panel.SetZIndex(line.path, 0);
                 }
 
@@ -501,9 +499,9 @@ namespace PelvaTix
                 if (line.path == null)
                 {
                     line.path = new System.Windows.Shapes.Path();     //path is parent class
-                    ((System.Windows.Controls.Canvas)(path.Parent.CanvasElement)).Children.Add(line.path);
+                    pathSprite.Parent.CanvasElement.Children.Add(line.path);
                     line.path.Stroke = new SolidColorBrush(line.color);
-                    line.path.StrokeThickness = (double)path.CurrentStyle.Stroke;
+                    line.path.StrokeThickness = pathSprite.CurrentStyle.Stroke;
                     Panel.SetZIndex(line.path, 0);
                 }
 

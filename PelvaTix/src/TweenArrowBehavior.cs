@@ -144,7 +144,7 @@ namespace PelvaTix
                 if (ribbonLine.path == null)
                 {
                     ribbonLine.path = new Path();
-                    ((Canvas)sprite.Parent.CanvasElement).Children.Add(ribbonLine.path);
+                    sprite.Parent.CanvasElement.Children.Add(ribbonLine.path);
                 }
 
                 path = ribbonLine.path;
@@ -174,7 +174,7 @@ namespace PelvaTix
             {
                 path = new Path();
                 sprite.CanvasElement = path;
-               ((Canvas)sprite.Parent.CanvasElement).Children.Add(path);
+               sprite.Parent.CanvasElement.Children.Add(path);
             }
             else
             {
@@ -213,60 +213,60 @@ namespace PelvaTix
             Point p0 = new Point(p.X + 50, ribbonLines[0].points[curStep - 1].Y - 10);
             Point p1 = new Point(p.X + 70, ribbonLines[0].points[curStep - 1].Y - 10);
 
-            PathFigure _pathFigure = new PathFigure();
-            _pathFigure.StartPoint = p0;
-            LineSegment _lineSegment = new LineSegment(p1, true);
-            _pathFigure.Segments.Add(_lineSegment);
-            pathGeometry2.Figures.Add(_pathFigure);
+            PathFigure tailFigure = new PathFigure();
+            tailFigure.StartPoint = p0;
+            LineSegment tailSegment = new LineSegment(p1, true);
+            tailFigure.Segments.Add(tailSegment);
+            pathGeometry2.Figures.Add(tailFigure);
 
             p0 = new Point(p.X, ribbonLines[0].points[curStep - 1].Y);
             p1 = new Point(p.X + 80, ribbonLines[0].points[curStep - 1].Y);
-            _pathFigure = new PathFigure();
-            _pathFigure.StartPoint = p0;
-            _lineSegment = new LineSegment(p1, true);
-            _pathFigure.Segments.Add(_lineSegment);
-            pathGeometry2.Figures.Add(_pathFigure);
+            tailFigure = new PathFigure();
+            tailFigure.StartPoint = p0;
+            tailSegment = new LineSegment(p1, true);
+            tailFigure.Segments.Add(tailSegment);
+            pathGeometry2.Figures.Add(tailFigure);
 
             p0 = new Point(p.X, ribbonLines[1].points[curStep - 1].Y);
             p1 = new Point(p.X + 90, ribbonLines[1].points[curStep - 1].Y);
-            _pathFigure = new PathFigure();
-            _pathFigure.StartPoint = p0;
-            _lineSegment = new LineSegment(p1, true);
-            _pathFigure.Segments.Add(_lineSegment);
-            pathGeometry2.Figures.Add(_pathFigure);
+            tailFigure = new PathFigure();
+            tailFigure.StartPoint = p0;
+            tailSegment = new LineSegment(p1, true);
+            tailFigure.Segments.Add(tailSegment);
+            pathGeometry2.Figures.Add(tailFigure);
 
             p0 = new Point(p.X, ribbonLines[2].points[curStep - 1].Y);
             p1 = new Point(p.X + 100, ribbonLines[2].points[curStep - 1].Y);
-            _pathFigure = new PathFigure();
-            _pathFigure.StartPoint = p0;
-            _lineSegment = new LineSegment(p1, true);
-            _pathFigure.Segments.Add(_lineSegment);
-            pathGeometry2.Figures.Add(_pathFigure);
+            tailFigure = new PathFigure();
+            tailFigure.StartPoint = p0;
+            tailSegment = new LineSegment(p1, true);
+            tailFigure.Segments.Add(tailSegment);
+            pathGeometry2.Figures.Add(tailFigure);
 
             p0 = new Point(p.X, ribbonLines[3].points[curStep - 1].Y);
             p1 = new Point(p.X + 90, ribbonLines[3].points[curStep - 1].Y);
-            _pathFigure = new PathFigure();
-            _pathFigure.StartPoint = p0;
-            _lineSegment = new LineSegment(p1, true);
-            _pathFigure.Segments.Add(_lineSegment);
-            pathGeometry2.Figures.Add(_pathFigure);
+            tailFigure = new PathFigure();
+            tailFigure.StartPoint = p0;
+            tailSegment = new LineSegment(p1, true);
+            tailFigure.Segments.Add(tailSegment);
+            pathGeometry2.Figures.Add(tailFigure);
 
             p0 = new Point(p.X, ribbonLines[4].points[curStep - 1].Y);
             p1 = new Point(p.X + 80, ribbonLines[4].points[curStep - 1].Y);
-            _pathFigure = new PathFigure();
-            _pathFigure.StartPoint = p0;
-            _lineSegment = new LineSegment(p1, true);
-            _pathFigure.Segments.Add(_lineSegment);
-            pathGeometry2.Figures.Add(_pathFigure);
+            tailFigure = new PathFigure();
+            tailFigure.StartPoint = p0;
+            tailSegment = new LineSegment(p1, true);
+            tailFigure.Segments.Add(tailSegment);
+            pathGeometry2.Figures.Add(tailFigure);
 
 
             p0 = new Point(p.X + 50, ribbonLines[4].points[curStep - 1].Y + 10);
             p1 = new Point(p.X + 70, ribbonLines[4].points[curStep - 1].Y + 10);
-            _pathFigure = new PathFigure();
-            _pathFigure.StartPoint = p0;
-            _lineSegment = new LineSegment(p1, true);
-            _pathFigure.Segments.Add(_lineSegment);
-            pathGeometry2.Figures.Add(_pathFigure);
+            tailFigure = new PathFigure();
+            tailFigure.StartPoint = p0;
+            tailSegment = new LineSegment(p1, true);
+            tailFigure.Segments.Add(tailSegment);
+            pathGeometry2.Figures.Add(tailFigure);
 
             path.Data = pathGeometry2;
             // Holds at the last point; all lines have the same number of points.

@@ -75,8 +75,8 @@ namespace PelvaTix
                 if (wl.path == null)
                 {
                     wl.path = new Path();
-                    ((Canvas)sp.Parent.CanvasElement).Children.Add(wl.path);
-                    Panel.SetZIndex((Canvas)sp.Parent.CanvasElement, 10);
+                    sp.Parent.CanvasElement.Children.Add(wl.path);
+                    Panel.SetZIndex(sp.Parent.CanvasElement, 10);
                 }
 
                 System.Windows.Shapes.Path path = wl.path;
@@ -117,7 +117,7 @@ namespace PelvaTix
                     points.Add(new Point(xcurve4, ycurve4));
                 }
 
-                PathGeometry PathGeometry = new PathGeometry();
+                PathGeometry pathGeometry = new PathGeometry();
                 PathFigure pathFigure = new PathFigure();
 
                 pathFigure.StartPoint = points[0];
@@ -131,8 +131,8 @@ namespace PelvaTix
                     pathFigure.Segments.Add(bezierSegment);
                 }
 
-                PathGeometry.Figures.Add(pathFigure);
-                path.Data = PathGeometry;
+                pathGeometry.Figures.Add(pathFigure);
+                path.Data = pathGeometry;
 
             }
         }
@@ -148,7 +148,7 @@ namespace PelvaTix
             {
                 wl.kinectWaves = new List<KinectWave>();
                 
-                ((Canvas)Sprite.Parent.CanvasElement).Children.Remove(wl.path);
+                Sprite.Parent.CanvasElement.Children.Remove(wl.path);
                 wl.path = null;
             }
 
