@@ -86,41 +86,41 @@ namespace PelvaTix
                 throw new ArgumentException("Behavior " + id + ": " + e.Message, e);
             }
 
-            List<Point> pPoints = PathUtilities.GetPointsFromResource(this.topGuideResource);
-            List<Point> bPoints = PathUtilities.GetPointsFromResource(this.bottomGuideResource);
+            List<Point> topPoints = PathUtilities.GetPointsFromResource(this.topGuideResource);
+            List<Point> bottomPoints = PathUtilities.GetPointsFromResource(this.bottomGuideResource);
 
             // Turns each guide around if needed so that it runs left to right. Drawing and the
             // right-edge check both assume x grows along the points.
-            if (pPoints[0].X > pPoints[pPoints.Count - 1].X)
-                pPoints.Reverse();
+            if (topPoints[0].X > topPoints[topPoints.Count - 1].X)
+                topPoints.Reverse();
 
-            if (bPoints[0].X > bPoints[bPoints.Count - 1].X)
-                bPoints.Reverse();
+            if (bottomPoints[0].X > bottomPoints[bottomPoints.Count - 1].X)
+                bottomPoints.Reverse();
 
             // Offset to top & bottom Y
 
             // moveguide down by this amount
-            double yOffset = topY - pPoints[0].Y;
+            double yOffset = topY - topPoints[0].Y;
 
             newPoints =  new List<Point>();
-            foreach (Point p in pPoints)
+            foreach (Point p in topPoints)
             {
                 newPoints.Add(new Point(p.X, p.Y + yOffset));
             }
-            pPoints = newPoints;
+            topPoints = newPoints;
 
-            double yOffset2 = bottomY - bPoints[0].Y;
+            double yOffset2 = bottomY - bottomPoints[0].Y;
 
             newPoints = new List<Point>();
-            foreach (Point p in bPoints)
+            foreach (Point p in bottomPoints)
             {
                 newPoints.Add(new Point(p.X, p.Y + yOffset2));
             }
-            bPoints = newPoints;
+            bottomPoints = newPoints;
 
 
-            this.topGuidePathPoints.Add(pPoints);
-            this.bottomGuidePathPoints.Add(bPoints);
+            this.topGuidePathPoints.Add(topPoints);
+            this.bottomGuidePathPoints.Add(bottomPoints);
                         
             // Line i is blended i / lineCount of the way between the top and bottom guides, so the
             // five lines sit at 0, 0.2, 0.4, 0.6 and 0.8. The bottom guide itself is never drawn.
@@ -130,7 +130,7 @@ namespace PelvaTix
 
                 for (int c = 0; c < this.topGuidePathPoints.Count; c++)
                 {
-                    List<Point> tPoints = AnimationUtilities.TweenPoints(this.topGuidePathPoints[c], this.bottomGuidePathPoints[c], (double)i, this.lineCount);
+                    List<Point> tPoints = AnimationUtilities.TweenPoints(this.topGuidePathPoints[c], this.bottomGuidePathPoints[c], i, this.lineCount);
 
                     rl.guidePathPoints.Add(tPoints);
                 }
@@ -194,13 +194,13 @@ namespace PelvaTix
 
                 // Flattens the curve into line segments that stay within 2 pixels of it, so the
                 // number of points follows the curve's length.
-                PathGeometry pg11 = guidePath.GetFlattenedPathGeometry(2.0, ToleranceType.Absolute);
+                PathGeometry flattenedGeometry = guidePath.GetFlattenedPathGeometry(2.0, ToleranceType.Absolute);
 
-                foreach (PathFigure pathfigure in pg11.Figures)
+                foreach (PathFigure pathfigure in flattenedGeometry.Figures)
                 {
-                    foreach (PathSegment pegment in pathfigure.Segments)
+                    foreach (PathSegment segment in pathfigure.Segments)
                     {
-                        PolyLineSegment polySeg = pegment as PolyLineSegment;
+                        PolyLineSegment polySeg = segment as PolyLineSegment;
                         if (polySeg != null)
                         {
                             for (int i1 = 1; i1 < polySeg.Points.Count; i1++)
@@ -212,8 +212,8 @@ namespace PelvaTix
                                 // Shared corner points therefore appear twice.
                                 for (int i2 = 0; i2 <= this.segsteps; i2++)
                                 {
-                                    double nx = AnimationUtilities.Tween((double)i2, p11.X, p12.X, this.segsteps);
-                                    double ny = AnimationUtilities.Tween((double)i2, p11.Y, p12.Y, this.segsteps);
+                                    double nx = AnimationUtilities.Tween(i2, p11.X, p12.X, this.segsteps);
+                                    double ny = AnimationUtilities.Tween(i2, p11.Y, p12.Y, this.segsteps);
 
                                     Point np = new Point(nx, ny);
 
@@ -235,7 +235,7 @@ namespace PelvaTix
             // Once erasing has finished, every update only removes the ribbons.
             if (this.curDirection == 0)
             {
-                ClearCanvas((Canvas)ps.Parent.CanvasElement);
+                ClearCanvas(ps.Parent.CanvasElement);
                 return;
             }
                         
@@ -247,14 +247,14 @@ namespace PelvaTix
                 if (rl.path == null)
                 {
                     rl.path = new System.Windows.Shapes.Path();
-                    ((Canvas)ps.Parent.CanvasElement).Children.Add(rl.path);
+                    ps.Parent.CanvasElement.Children.Add(rl.path);
                 }
 
 
                 System.Windows.Shapes.Path path = rl.path;
                 if (ps.CurrentStyle != null) {
                     path.Stroke = new SolidColorBrush(ps.CurrentStyle.Color);
-                    path.StrokeThickness = (double)ps.CurrentStyle.Stroke;
+                    path.StrokeThickness = ps.CurrentStyle.Stroke;
                 }
                 PathGeometry pg = new PathGeometry();
                 PathFigure pf = new PathFigure();
@@ -307,7 +307,7 @@ namespace PelvaTix
                 {
                     path = new System.Windows.Shapes.Path();
                     ps.CanvasElement = path;
-                    ((Canvas)ps.Parent.CanvasElement).Children.Add(path);
+                    ps.Parent.CanvasElement.Children.Add(path);
                 }
                 else
                 {
@@ -317,7 +317,7 @@ namespace PelvaTix
                 if (ps.CurrentStyle != null) 
                 {
                     path.Stroke = new SolidColorBrush(ps.CurrentStyle.Color);
-                    path.StrokeThickness = (double)ps.CurrentStyle.Stroke;
+                    path.StrokeThickness = ps.CurrentStyle.Stroke;
                 }
 
                 // Uses an odd index so that the arrow tip sits on a point that the drawn line has
@@ -460,7 +460,7 @@ namespace PelvaTix
             }
             else
             {
-                ((Canvas)ps.Parent.CanvasElement).Children.Remove(ps.CanvasElement);
+                ps.Parent.CanvasElement.Children.Remove(ps.CanvasElement);
                 ps.CanvasElement = null;                    
             }
 

@@ -65,15 +65,15 @@ namespace PelvaTix {
 
 				if (args.ContainsKey("SegmentZIndexes")) {
 					string segmentZIndexString = args["SegmentZIndexes"];
-					foreach (string segmentzIndex in segmentZIndexString.Split(',')) {
-						segmentZIndexes.Add(Int32.Parse(segmentzIndex));
+					foreach (string segmentZIndex in segmentZIndexString.Split(',')) {
+						segmentZIndexes.Add(Int32.Parse(segmentZIndex));
 					}
 				}
 
                 if (args.ContainsKey("SegmentDrawSpeeds")) {
                     string segmentDrawSpeedString = args["SegmentDrawSpeeds"];
-                    foreach (string segmentDrawSpeeed in segmentDrawSpeedString.Split(',')) {
-                        segmentDrawSpeeds.Add(Int32.Parse(segmentDrawSpeeed));
+                    foreach (string segmentDrawSpeed in segmentDrawSpeedString.Split(',')) {
+                        segmentDrawSpeeds.Add(Int32.Parse(segmentDrawSpeed));
                     }
                 }
 
@@ -188,7 +188,7 @@ namespace PelvaTix {
             // curSegment equal to segments.Count means all legs are done, and the else branch
             // counts the hold.
             if (curSegment < segments.Count) {
-                ArrowSegment currentSegment = (ArrowSegment)segments[curSegment];
+                ArrowSegment currentSegment = segments[curSegment];
 
                 // The comparison is inclusive. A leg with 25 steps is redrawn on ticks 0 to 25,
                 // and on its last tick the line builders take their full-length branch.
@@ -357,7 +357,7 @@ namespace PelvaTix {
             if (doneDrawing && curStep < segment.undrawSegsteps) {
                 double x = AnimationUtilities.Tween(curStep, l.startPoint.X, l.endPoint.X, segment.undrawSegsteps, segment.UndrawEasingFunction);
                 double y = AnimationUtilities.Tween(curStep, l.startPoint.Y, l.endPoint.Y, segment.undrawSegsteps, segment.UndrawEasingFunction);
-                linePoints.Add(new Point((double)x, (double)y));
+                linePoints.Add(new Point(x, y));
                 linePoints.Add(new Point(l.endPoint.X, l.endPoint.Y));
             }
 
@@ -367,7 +367,7 @@ namespace PelvaTix {
                 double x = AnimationUtilities.Tween(curStep, l.startPoint.X, l.endPoint.X, segment.drawSegsteps, segment.DrawEasingFunction);
                 double y = AnimationUtilities.Tween(curStep, l.startPoint.Y, l.endPoint.Y, segment.drawSegsteps, segment.DrawEasingFunction);
                 l.curPoint = new Point(x, y);
-                linePoints.Add(new Point((double)x, (double)y));
+                linePoints.Add(new Point(x, y));
             }
             else if (!doneDrawing) {
                 l.curPoint = l.endPoint;
@@ -396,7 +396,7 @@ namespace PelvaTix {
             if (doneDrawing && curStep < segment.undrawSegsteps) {
                 double x = AnimationUtilities.Tween(curStep, l.startPoint.X, l.endPoint.X, segment.undrawSegsteps);
                 double y = AnimationUtilities.Tween(curStep, l.startPoint.Y, l.endPoint.Y, segment.undrawSegsteps);
-                linePoints.Add(new Point((double)x, (double)y));
+                linePoints.Add(new Point(x, y));
                 linePoints.Add(new Point(l.endPoint.X, l.endPoint.Y));
             }
             else if (!doneDrawing && curStep < segment.drawSegsteps) {
@@ -404,7 +404,7 @@ namespace PelvaTix {
                 double x = AnimationUtilities.Tween(curStep, l.startPoint.X, l.endPoint.X, segment.drawSegsteps);
                 double y = AnimationUtilities.Tween(curStep, l.startPoint.Y, l.endPoint.Y, segment.drawSegsteps);
                 l.curPoint = new Point(x, y);
-                linePoints.Add(new Point((double)x, (double)y));
+                linePoints.Add(new Point(x, y));
             }
             else if (!doneDrawing) {
                 l.curPoint = l.endPoint;

@@ -108,7 +108,7 @@ namespace PelvaTix
                 points.Add(new Point(xcurve4, ycurve4));
             }
 
-            PathGeometry PathGeometry = new PathGeometry();
+            PathGeometry pathGeometry = new PathGeometry();
             PathFigure pathFigure = new PathFigure();
             pathFigure.StartPoint = points[0];
 
@@ -121,8 +121,8 @@ namespace PelvaTix
                 pathFigure.Segments.Add(bezierSegment);
             }
 
-            PathGeometry.Figures.Add(pathFigure);
-            PathGeometry wavePath = PathGeometry.GetFlattenedPathGeometry(10, ToleranceType.Absolute);
+            pathGeometry.Figures.Add(pathFigure);
+            PathGeometry wavePath = pathGeometry.GetFlattenedPathGeometry(10, ToleranceType.Absolute);
 
             // break path into small steps
             foreach (PathFigure fig in wavePath.Figures)
@@ -155,19 +155,19 @@ namespace PelvaTix
 
             if( curDirection == 0 )
             {
-                ClearCanvas((Canvas) sp.Parent.CanvasElement);
+                ClearCanvas(sp.Parent.CanvasElement);
                 return;
             }
 
 
-            int lineCount = 0;
+            int linesDrawn = 0;
             foreach(WaveLine wl in WaveLines)
             {
                 // create WaveLines path if not created yet
                 if (wl.path == null)
                 {
                     wl.path = new Path();
-                    ((Canvas)sp.Parent.CanvasElement).Children.Add(wl.path);
+                    sp.Parent.CanvasElement.Children.Add(wl.path);
                 }
 
                 Path path = wl.path;
@@ -179,7 +179,7 @@ namespace PelvaTix
                     path.StrokeThickness = sp.CurrentStyle.Stroke;
                 }
 
-                PathGeometry PathGeometry = new PathGeometry();
+                PathGeometry pathGeometry = new PathGeometry();
                 PathFigure pathFigure = new PathFigure();
 
                 if( curDirection == 1 )
@@ -205,10 +205,10 @@ namespace PelvaTix
                     }
                 }
 
-                PathGeometry.Figures.Add(pathFigure);
-                path.Data = PathGeometry;
+                pathGeometry.Figures.Add(pathFigure);
+                path.Data = pathGeometry;
 
-                lineCount++;
+                linesDrawn++;
             }
 
             // draw arrow at head
@@ -221,7 +221,7 @@ namespace PelvaTix
                 {
                     path = new Path();
                     sp.CanvasElement = path;
-                    ((Canvas)sp.Parent.CanvasElement).Children.Add(path);
+                    sp.Parent.CanvasElement.Children.Add(path);
                 } else {
                     path = (Path) sp.CanvasElement;
                 }
@@ -252,7 +252,7 @@ namespace PelvaTix
                     points.Add(new Point(headPoint.X, headPoint.Y + (30 - (i * 10))));
                 }
 
-                PathGeometry PathGeometry = new PathGeometry();
+                PathGeometry pathGeometry = new PathGeometry();
 
                 for (int i = 0; i < points.Count; i = i + 2)
                 {
@@ -260,10 +260,10 @@ namespace PelvaTix
                     pathFigure.StartPoint = points[i];
                     LineSegment lineSegment = new LineSegment(points[i + 1], true);
                     pathFigure.Segments.Add(lineSegment);
-                    PathGeometry.Figures.Add(pathFigure);
+                    pathGeometry.Figures.Add(pathFigure);
                 }
 
-                path.Data = PathGeometry;
+                path.Data = pathGeometry;
 
             }
 
