@@ -20,14 +20,14 @@ namespace JalreDex
         /// RedInput lands in c0. Renumbering any property here requires the same change in the
         /// compiled shader.
         /// </summary>
-        public static readonly DependencyProperty RedInputProperty = DependencyProperty.Register("RedInput", typeof(Double), typeof(ColorControlEffect), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(0)));
-        public static readonly DependencyProperty GreenInputProperty = DependencyProperty.Register("GreenInput", typeof(Double), typeof(ColorControlEffect), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(1)));
-        public static readonly DependencyProperty BlueInputProperty = DependencyProperty.Register("BlueInput", typeof(Double), typeof(ColorControlEffect), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(2)));
+        public static readonly DependencyProperty RedInputProperty = DependencyProperty.Register("RedInput", typeof(Double), typeof(ColorControlEffect), new UIPropertyMetadata(0D, PixelShaderConstantCallback(0)));
+        public static readonly DependencyProperty GreenInputProperty = DependencyProperty.Register("GreenInput", typeof(Double), typeof(ColorControlEffect), new UIPropertyMetadata(0D, PixelShaderConstantCallback(1)));
+        public static readonly DependencyProperty BlueInputProperty = DependencyProperty.Register("BlueInput", typeof(Double), typeof(ColorControlEffect), new UIPropertyMetadata(0D, PixelShaderConstantCallback(2)));
         /// <summary>
         /// Sent to c3 as a pair of floats. The default of 0.5, 0.5 is the middle of the input in
         /// the shader's 0 to 1 coordinates.
         /// </summary>
-        public static readonly DependencyProperty WhitePointCenterProperty = DependencyProperty.Register("WhitePointCenter", typeof(System.Windows.Point), typeof(ColorControlEffect), new UIPropertyMetadata(((System.Windows.Point)(new System.Windows.Point(0.5D, 0.5D))), PixelShaderConstantCallback(3)));
+        public static readonly DependencyProperty WhitePointCenterProperty = DependencyProperty.Register("WhitePointCenter", typeof(System.Windows.Point), typeof(ColorControlEffect), new UIPropertyMetadata(new System.Windows.Point(0.5D, 0.5D), PixelShaderConstantCallback(3)));
         public ColorControlEffect()
         {
             PixelShader pixelShader = new PixelShader();

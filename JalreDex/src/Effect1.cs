@@ -18,25 +18,25 @@ namespace JalreDex
         /// kz1 to kz8 map to constant registers c0 to c7 in order. For example, kz5 is sent to c4.
         /// Each double is narrowed to a float when it is written to the register.
         /// </summary>
-        public static readonly DependencyProperty kz1Property = DependencyProperty.Register("kz1", typeof(Double), typeof(Effect1), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(0)));
-        public static readonly DependencyProperty kz2Property = DependencyProperty.Register("kz2", typeof(Double), typeof(Effect1), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(1)));
-        public static readonly DependencyProperty kz3Property = DependencyProperty.Register("kz3", typeof(Double), typeof(Effect1), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(2)));
-        public static readonly DependencyProperty kz4Property = DependencyProperty.Register("kz4", typeof(Double), typeof(Effect1), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(3)));
-        public static readonly DependencyProperty kz5Property = DependencyProperty.Register("kz5", typeof(Double), typeof(Effect1), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(4)));
-        public static readonly DependencyProperty kz6Property = DependencyProperty.Register("kz6", typeof(Double), typeof(Effect1), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(5)));
-        public static readonly DependencyProperty kz7Property = DependencyProperty.Register("kz7", typeof(Double), typeof(Effect1), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(6)));
-        public static readonly DependencyProperty kz8Property = DependencyProperty.Register("kz8", typeof(Double), typeof(Effect1), new UIPropertyMetadata(((Double)(0D)), PixelShaderConstantCallback(7)));
+        public static readonly DependencyProperty kz1Property = DependencyProperty.Register("kz1", typeof(Double), typeof(Effect1), new UIPropertyMetadata(0D, PixelShaderConstantCallback(0)));
+        public static readonly DependencyProperty kz2Property = DependencyProperty.Register("kz2", typeof(Double), typeof(Effect1), new UIPropertyMetadata(0D, PixelShaderConstantCallback(1)));
+        public static readonly DependencyProperty kz3Property = DependencyProperty.Register("kz3", typeof(Double), typeof(Effect1), new UIPropertyMetadata(0D, PixelShaderConstantCallback(2)));
+        public static readonly DependencyProperty kz4Property = DependencyProperty.Register("kz4", typeof(Double), typeof(Effect1), new UIPropertyMetadata(0D, PixelShaderConstantCallback(3)));
+        public static readonly DependencyProperty kz5Property = DependencyProperty.Register("kz5", typeof(Double), typeof(Effect1), new UIPropertyMetadata(0D, PixelShaderConstantCallback(4)));
+        public static readonly DependencyProperty kz6Property = DependencyProperty.Register("kz6", typeof(Double), typeof(Effect1), new UIPropertyMetadata(0D, PixelShaderConstantCallback(5)));
+        public static readonly DependencyProperty kz7Property = DependencyProperty.Register("kz7", typeof(Double), typeof(Effect1), new UIPropertyMetadata(0D, PixelShaderConstantCallback(6)));
+        public static readonly DependencyProperty kz8Property = DependencyProperty.Register("kz8", typeof(Double), typeof(Effect1), new UIPropertyMetadata(0D, PixelShaderConstantCallback(7)));
         /// <summary>
         /// Center uses c8 and Center2 uses c9. Both start at 0.5, 0.5, the middle of the input.
         /// Adding a scalar before these would shift their registers, which the shader would also
         /// need to match.
         /// </summary>
-        public static readonly DependencyProperty CenterProperty = DependencyProperty.Register("Center", typeof(System.Windows.Point), typeof(Effect1), new UIPropertyMetadata(((System.Windows.Point)(new System.Windows.Point(0.5D, 0.5D))), PixelShaderConstantCallback(8)));
+        public static readonly DependencyProperty CenterProperty = DependencyProperty.Register("Center", typeof(System.Windows.Point), typeof(Effect1), new UIPropertyMetadata(new System.Windows.Point(0.5D, 0.5D), PixelShaderConstantCallback(8)));
         /// <summary>
         /// The field is named CenterProperty2, but the registered name is "Center2". Bindings and
         /// XAML use the registered name.
         /// </summary>
-        public static readonly DependencyProperty CenterProperty2 = DependencyProperty.Register("Center2", typeof(System.Windows.Point), typeof(Effect1), new UIPropertyMetadata(((System.Windows.Point)(new System.Windows.Point(0.5D, 0.5D))), PixelShaderConstantCallback(9)));
+        public static readonly DependencyProperty CenterProperty2 = DependencyProperty.Register("Center2", typeof(System.Windows.Point), typeof(Effect1), new UIPropertyMetadata(new System.Windows.Point(0.5D, 0.5D), PixelShaderConstantCallback(9)));
         public Effect1()
         {
             PixelShader pixelShader = new PixelShader();

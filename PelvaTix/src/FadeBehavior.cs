@@ -90,14 +90,14 @@ namespace PelvaTix
 
                 if (this.Sprite.Type == "ImageSprite")
                 {
-                    ImageSprite ts = (ImageSprite)this.Sprite;
+                    ImageSprite isp = (ImageSprite)this.Sprite;
 
                     if (steps == 0)
                         curOpacity = this.endOpacity * 0.01;
                     else
                         curOpacity = AnimationUtilities.Tween(curStep, startOpacity, endOpacity, steps)*0.01;
 
-                    ts.CanvasElement.Opacity = curOpacity;
+                    isp.CanvasElement.Opacity = curOpacity;
                 }
 
                 curStep++;

@@ -39,7 +39,7 @@ namespace PelvaTix
             MoveToTimeoutTimeTick = 0;
             MoveToTrigger = false;
             MoveToTriggerTimeTick = 0;
-            TimeTick = (double)Tick;
+            TimeTick = Tick;
 
         }
 
